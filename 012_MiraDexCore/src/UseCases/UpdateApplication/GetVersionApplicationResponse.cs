@@ -1,0 +1,37 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace MiraDex.Core.UseCases.UpdateApplication
+{
+    [ExcludeFromCodeCoverage]
+
+    public class GetVersionApplicationResponse
+    {
+        #region Properties
+
+        /// <summary>
+        /// Deserialized from the version check response; any field may be null when the response
+        /// omits it.
+        /// </summary>
+        public Version? OldVersion { get; set; }
+
+        public Version? NewVersion { get; set; }
+
+        public Version? Version { get; set; }
+
+        public string? Build { get; set; }
+
+        public Version? SupportedOSVersionGT { get; set; }
+
+        public Version? SupportedOSVersionLT { get; set; }
+
+        public string? SupportedPlatforms { get; set; }
+
+        public string? FileURL { get; set; }
+
+        public string? DownloadURL { get; set; }
+
+        public string? ReleaseNotesURL { get; set; }
+
+        #endregion
+    }
+}

@@ -1,0 +1,12 @@
+namespace MiraDex.UseCases.MacCatalyst.UseCases.LaunchTask;
+
+/// <summary>
+/// Collects the launchctl service list into the output folder.
+/// </summary>
+public interface ILaunchServicesUseCase
+{
+    /// <summary>
+    /// Collect Launch Services (launchctl list > LaunchServices.log)
+    /// </summary>
+    Task Collect(string output, CancellationToken cancellationToken = default);
+}
