@@ -13,4 +13,5 @@ public enum ExceptionCode
     NoInternet,
     Timeout,
     InvalidPath,
+    DirectoryNotExists,
 }

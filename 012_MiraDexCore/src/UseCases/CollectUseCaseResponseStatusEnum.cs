@@ -18,5 +18,7 @@ public enum CollectUseCaseResponseStatusEnum
     /// <summary>
     /// Returned when the support info directory path given for collection cannot be used.
     /// </summary>
-    InvalidSupportInfoDirectoryPath
+    InvalidSupportInfoDirectoryPath,
+    CreateTempDirectoryFailed,
+    UnknownError
 }

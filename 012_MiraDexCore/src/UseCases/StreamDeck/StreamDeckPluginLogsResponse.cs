@@ -14,5 +14,6 @@ public enum StreamDeckPluginLogsResponse
     /// Returned when the plugin log directory is missing, so nothing was collected.
     /// </summary>
     DirectoryNotFound,
-    Success
+    Success,
+    Failure
 }

@@ -12,17 +12,17 @@ namespace MiraDex.Core.UseCases.UpdateApplication
         /// Deserialized from the version check response; any field may be null when the response
         /// omits it.
         /// </summary>
-        public Version? OldVersion { get; set; }
+        public System.Version? OldVersion { get; set; }
 
-        public Version? NewVersion { get; set; }
+        public System.Version? NewVersion { get; set; }
 
-        public Version? Version { get; set; }
+        public System.Version? Version { get; set; }
 
         public string? Build { get; set; }
 
-        public Version? SupportedOSVersionGT { get; set; }
+        public System.Version? SupportedOSVersionGT { get; set; }
 
-        public Version? SupportedOSVersionLT { get; set; }
+        public System.Version? SupportedOSVersionLT { get; set; }
 
         public string? SupportedPlatforms { get; set; }
 

@@ -16,5 +16,9 @@ public enum UpdateApplicationResponse
     /// Distinct from Failed: the installer executable was not found, so the update was never
     /// started.
     /// </summary>
-    ExecutionFileNotFound
+    ExecutionFileNotFound,
+    DownloadInstallerError,
+    DownloadInstallerFailure,
+    RunInstallerError,
+    InstallerNotFound
 }
