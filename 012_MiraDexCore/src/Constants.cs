@@ -19,7 +19,6 @@ namespace MiraDex.Core
         public const string MacInstallerZipFileNameFormat = "MiraDex_{0}_macOS.zip";
         public const string WindowsInstallerFileName = "MiraDex.msix";
         public const string MacInstallerFileName = "MiraDexInstaller.app"; // Folder
-        public const string AppVersionCheckBaseUrl = "https://updates.example/{0}/reporter/final/app-version-check.json.php";
         public const string TimestampDirectoryFormat = "yyMMddHHmm";
         public const string EncryptedSignatureKey = "<ENCRYPTED_SIGNATURE_KEY>";
         public const string UpgraderDirectoryName = "Upgrader";
@@ -91,6 +90,24 @@ namespace MiraDex.Core
             get;
             set;
         } = false;
+
+        /// <summary>
+        /// The version-check address; {0} is the platform (windows or mac). Set from the settings.
+        /// </summary>
+        public static string AppVersionCheckBaseUrl
+        {
+            get;
+            set;
+        } = "https://updates.example/{0}/reporter/final/app-version-check.json.php";
+
+        /// <summary>
+        /// The support service's address when the settings give one; null keeps the bucket's own.
+        /// </summary>
+        public static string? SupportReporterBaseUrl
+        {
+            get;
+            set;
+        }
 
         #endregion
     }

@@ -2,6 +2,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 
+using MiraDex.Core;
 using MiraDex.Core.Plugins.Aws;
 using MiraDex.Core.Plugins.Logger;
 
@@ -16,9 +17,10 @@ public class ProductionS3Bucket : S3Bucket
     {
         // These URLs are init-only on the base class, so they can only be set here during
         // construction.
-        UploadUrl = "https://support-reporter.example/api/v2/get-uploadurl";
-        StatusUrl = "https://support-reporter.example/api/v2/get-status";
-        EscalateUrl = "https://support-reporter.example/api/v2/escalate";
+        var baseUrl = Constants.SupportReporterBaseUrl ?? "https://support-reporter.example";
+        UploadUrl = $"{baseUrl}/api/v2/get-uploadurl";
+        StatusUrl = $"{baseUrl}/api/v2/get-status";
+        EscalateUrl = $"{baseUrl}/api/v2/escalate";
         logger.LogInformation("Production environment initialized.");
     }
 

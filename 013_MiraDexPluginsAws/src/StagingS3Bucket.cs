@@ -1,6 +1,7 @@
 using System.Net.Http;
 using System.Net.Http.Json;
 using MiraDex.Core.Plugins.Logger;
+using MiraDex.Core;
 using MiraDex.Core.Plugins.Aws;
 
 namespace MiraDex.Plugins.Aws;
@@ -14,9 +15,10 @@ public class StagingS3Bucket : S3Bucket
     public StagingS3Bucket(ILogger<S3Bucket> logger) : base(logger)
     {
         // Assigned after the base constructor has run, so these replace any addresses it set.
-        UploadUrl = "https://diagnostics-staging.example/api/v2/get-uploadurl";
-        StatusUrl = "https://diagnostics-staging.example/api/v2/get-status";
-        EscalateUrl = "https://diagnostics-staging.example/api/v2/escalate";
+        var baseUrl = Constants.SupportReporterBaseUrl ?? "https://diagnostics-staging.example";
+        UploadUrl = $"{baseUrl}/api/v2/get-uploadurl";
+        StatusUrl = $"{baseUrl}/api/v2/get-status";
+        EscalateUrl = $"{baseUrl}/api/v2/escalate";
         logger.LogInformation("Staging environment initialized.");
     }
 

@@ -118,7 +118,7 @@ public static class DependencyInjection
 		
 		services.AddScoped<IZip, Zip>();
 		services.AddScoped<IPlist, Plist>();
-		services.AddScoped<IDeviceId, DeviceId>();
+		services.AddScoped<IDeviceId, Plugins.DeviceId.DeviceId>();
 		// Which bucket class is used is fixed when services are registered, so changing
 		// IsUsingStagingEndpoint only takes effect at the next startup. Only one IS3Bucket is ever
 		// registered, so resolving it never depends on registration order.
@@ -251,7 +251,7 @@ public static class DependencyInjection
 		services.AddScoped<IDirectorySystem, Plugins.Collector.Windows.DirectorySystem>();
 		services.AddScoped<IFileSystem, Plugins.Collector.Windows.FileSystem>();
 		services.AddScoped<IStreamWriterPlugin, StreamWriterPlugin>();
-		services.AddScoped<IDeviceId, DeviceId>();
+		services.AddScoped<IDeviceId, Plugins.DeviceId.DeviceId>();
 		
 		services.AddScoped<IReporterSupportInfoLogger, ReporterSupportInfoLogger>();
 		services.AddScoped(typeof(IConsoleLogger<>), typeof(ConsoleLogger<>));

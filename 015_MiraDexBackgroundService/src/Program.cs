@@ -40,6 +40,8 @@ public class Program
         bool isUsingStagingEndpoint = builder.Configuration.GetValue<bool>("IsUsingStagingEndpoint");
         // Read before any services are registered, so registration code sees the final value.
         Constants.IsUsingStagingEndpoint = isUsingStagingEndpoint;
+        Constants.SupportReporterBaseUrl = builder.Configuration.GetValue<string>("SupportReporterBaseUrl");
+        Constants.AppVersionCheckBaseUrl = builder.Configuration.GetValue("AppVersionCheckBaseUrl", Constants.AppVersionCheckBaseUrl)!;
 
         // Add services to the container
         _ = builder.Services.AddControllers();

@@ -8,6 +8,8 @@ namespace MiraDex.Core.Extensions;
 /// </summary>
 public enum SystemErrorCodes
 {
+    SHARING_VIOLATION = 32,
+    LOCK_VIOLATION = 33,
     ERROR_HANDLE_DISK_FULL = 39,
     ERROR_DISK_FULL = 112,
 }

@@ -2,7 +2,6 @@ using MiraDex.Core;
 using MiraDex.Core.Plugins.DirectorySystem;
 using MiraDex.Core.Plugins.FileSystem;
 using MiraDex.Core.Plugins.Logger;
-using MiraDex.Core.UpdateApplication;
 using MiraDex.Core.UseCases;
 using MiraDex.Core.UseCases.CreateTempDirectory;
 using MiraDex.Core.UseCases.S3Bucket;
@@ -11,7 +10,6 @@ using MiraDex.Core.UseCases.UploadAttachmentFile;
 using MiraDex.Core.UseCases.Version;
 using MiraDex.Core.UseCases.ZipDirectory;
 using MiraDex.Core.WebSocket;
-using MiraDex.Core.WebSocket.ReporterMessageHub;
 using MiraDex.UseCases.Windows.UseCases;
 using MiraDex.UseCases.Windows.UseCases.AppData;
 using MiraDex.UseCases.Windows.UseCases.Device;
@@ -384,7 +382,7 @@ public class ReporterMessageHubWindows(
                 .RunWithCancellationToken(Context.ConnectionId,
                         async cancellationToken  => {
                             var response = await downloadInstallerUseCase.Execute(path, version, downloadInstallerUrl, cancellationToken);
-                            return response == UpdateApplicationResponse.Successful;
+                            return response == UpdateApplicationResponse.Success;
                         }, logger);
         }
         
@@ -403,7 +401,7 @@ public class ReporterMessageHubWindows(
                 .RunWithCancellationToken(Context.ConnectionId,
                         async cancellationToken => { 
                             var response = await runInstallerUseCase.Execute(path, cancellationToken);
-                            return response == UpdateApplicationResponse.Successful;
+                            return response == UpdateApplicationResponse.Success;
                         }, logger);
         }
 

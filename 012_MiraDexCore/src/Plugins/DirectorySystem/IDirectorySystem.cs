@@ -19,6 +19,11 @@ public interface IDirectorySystem
     bool Exists(string path);
     
     IEnumerable<string> EnumerateFileSystemEntries(string path, string searchPattern, SearchOption searchOption);
+
+    /// <summary>
+    /// Top level only.
+    /// </summary>
+    IEnumerable<string> EnumerateFileSystemEntries(string path, string searchPattern);
     
     /// <summary>
     /// The alias marker is passed through to the implementation, which decides how entries carrying

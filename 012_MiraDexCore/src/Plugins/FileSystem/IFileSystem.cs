@@ -64,5 +64,12 @@ public interface IFileSystem
     
     string ReadAllText(string path);
 
+    IEnumerable<string> ReadAllLines(string path);
+
+    /// <summary>
+    /// Adds the lines to the end of the file, creating it when absent.
+    /// </summary>
+    void AppendAllLines(string path, IEnumerable<string> contents);
+
     string GetTempPath();
 }

@@ -10,7 +10,7 @@ public interface ILogger<out T> : ILogger
 /// <summary>
 /// The console part of the composite loggers.
 /// </summary>
-public interface IConsoleLogger<out T> : ILogger, IDisposable
+public interface IConsoleLogger<out T> : ILogger<T>, IDisposable
 {
 }
 
