@@ -1,5 +1,4 @@
 using MiraDex.UseCases.Windows.BaseClasses;
-using MiraDex.UseCases.Windows.Interfaces;
 using MiraDex.UseCases.Windows.Models;
 using MiraDex.UseCases.Windows.PluginInterfaces;
 using Microsoft.Win32;

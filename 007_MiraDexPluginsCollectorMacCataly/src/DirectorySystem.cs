@@ -37,6 +37,11 @@ public class DirectorySystem : IDirectorySystem
         return Directory.EnumerateFileSystemEntries(path, searchPattern, searchOption);
     }
 
+    public IEnumerable<string> EnumerateFileSystemEntries(string path, string searchPattern)
+    {
+        return EnumerateFileSystemEntries(path, searchPattern, SearchOption.TopDirectoryOnly);
+    }
+
     public IEnumerable<DirectoryStructureModel> GetDirectoryStructure(string directoryPath,
         string aliasMarker)
     {

@@ -246,6 +246,18 @@ public class FileSystem : IFileSystem
         }
     }
 
+    public IEnumerable<string> ReadAllLines(string path)
+    {
+        return File.ReadAllLines(path);
+    }
+
+    public void AppendAllLines(string path, IEnumerable<string> contents)
+    {
+        EnsureDirectoryCreated(path);
+
+        File.AppendAllLines(path, contents);
+    }
+
     public string GetTempPath()
     {
         return Path.GetTempPath();

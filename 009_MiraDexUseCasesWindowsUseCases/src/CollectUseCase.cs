@@ -191,9 +191,9 @@ public class CollectUseCase : ICollectUseCase
         // log has been written into the output folder.
         var summaryDependencies = new Dictionary<CollectStateEnum, CollectStateEnum>
         {
-            { CollectStateEnum.StudioSummaryLogs,  CollectStateEnum.StudioLog},
-            { CollectStateEnum.WaveLink3SummaryLogs, CollectStateEnum.WaveLink3Log },
-            { CollectStateEnum.WaveCastSummaryLogs, CollectStateEnum.WaveCastLog }
+            { CollectStateEnum.StudioSummaryLogs,  CollectStateEnum.Studio},
+            { CollectStateEnum.WaveLink3SummaryLogs, CollectStateEnum.WaveLink3 },
+            { CollectStateEnum.WaveCastSummaryLogs, CollectStateEnum.WaveCast }
         };
 
         var completionSignals = new Dictionary<CollectStateEnum, TaskCompletionSource>();
@@ -216,7 +216,7 @@ public class CollectUseCase : ICollectUseCase
         // SaveLogsInZipFile is left out here because it must run only after every collector has
         // finished writing.
         await Parallel.ForEachAsync(
-            listUseCaseNeedToCollect.Where(x => x != CollectStateEnum.SaveLogsInZipFile),
+            listUseCaseNeedToCollect.Where(x => x != CollectStateEnum.ZipFiles),
             parallelOptions,
             async (state, currentCancellationToken) =>
             {
@@ -251,7 +251,7 @@ public class CollectUseCase : ICollectUseCase
                 ReportProgress(progress, listUseCaseNeedToCollect.Count, completedUseCaseCount, state);
             }).WaitAsync(cancellationToken);
 
-        if (listUseCaseNeedToCollect.Contains(CollectStateEnum.SaveLogsInZipFile))
+        if (listUseCaseNeedToCollect.Contains(CollectStateEnum.ZipFiles))
         {
 			// Zipping happens only after the parallel loop has completed, so every collector's
 			// files are closed and in the folder before the archive is built.
@@ -263,7 +263,7 @@ public class CollectUseCase : ICollectUseCase
             // Example: with 4 entries including the zip, this takes the count from 3 to 4, which
             // reports 100 percent.
             completedUseCaseCount++;
-            ReportProgress(progress, listUseCaseNeedToCollect.Count, completedUseCaseCount, CollectStateEnum.SaveLogsInZipFile);
+            ReportProgress(progress, listUseCaseNeedToCollect.Count, completedUseCaseCount, CollectStateEnum.ZipFiles);
         }
 
         // Close global log
@@ -294,28 +294,28 @@ public class CollectUseCase : ICollectUseCase
             case CollectStateEnum.DeviceInstallLog:
                 return _deviceInstallLogUseCase.Collect(outputPath, cancellationToken);
                 
-            case CollectStateEnum.DevicesLogs:
+            case CollectStateEnum.DeviceLog:
                 return _deviceLogUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.DirectXDiagnosticInfo:
+            case CollectStateEnum.DirectXDiagnosisInfo:
                 return _directXDiagnosisInfoUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.ObvotoData:
+            case CollectStateEnum.Obvoto:
                 return _obvotoUseCase.Collect(outputPath, isCrashDumps, cancellationToken);
 
-            case CollectStateEnum.ObvotoInstalledApplications:
+            case CollectStateEnum.InstalledApplicationsList:
                 return _installedApplicationsListUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.ObvotoInstalledApplications64Bit:
+            case CollectStateEnum.InstalledApplicationsList64Bit:
                 return _installedApplicationsList64BitUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.ObvotoInstalledUpdates:
+            case CollectStateEnum.InstalledUpdates:
                 return _installedUpdatesUseCase.Collect(outputPath, cancellationToken);
 
             case CollectStateEnum.Minidump:
                 return _minidumpUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.ObsStudioLogs:
+            case CollectStateEnum.ObsStudio:
                 return _obsStudioUseCase.Collect(outputPath, cancellationToken);
 
             case CollectStateEnum.PerformanceLog:
@@ -324,28 +324,28 @@ public class CollectUseCase : ICollectUseCase
             case CollectStateEnum.ProcessList:
                 return _processListUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.ProgramDataObvoto:
+            case CollectStateEnum.ProgramData:
                 return _programDataUseCase.Collect(outputPath, cancellationToken);
 
             case CollectStateEnum.ProgramDataXSplit:
                 return _programDataXSplitUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.SentryLog:
+            case CollectStateEnum.Sentry:
                 return _sentryUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.StreamLabOBSLogs:
+            case CollectStateEnum.StreamLabObs:
                 return _streamLabsObsUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.StudioLog:
+            case CollectStateEnum.Studio:
                 return _studioUseCase.Collect(outputPath, isCrashDumps, cancellationToken);
 
-            case CollectStateEnum.WaveLink3Log:
+            case CollectStateEnum.WaveLink3:
                 return _waveLinkUseCase.Collect(outputPath, isCrashDumps, cancellationToken);
 
-            case CollectStateEnum.WaveCastLog:
+            case CollectStateEnum.WaveCast:
                 return _waveCastUseCase.Collect(outputPath, isCrashDumps, cancellationToken);
                 
-            case CollectStateEnum.StreamDeckPluginLog:
+            case CollectStateEnum.StreamDeckPluginLogs:
                 return _streamDeckPluginLogsUseCase.Collect(outputPath, cancellationToken);
 
             case CollectStateEnum.SystemEventLog:
@@ -364,9 +364,9 @@ public class CollectUseCase : ICollectUseCase
             case CollectStateEnum.UsbTreeView:
                 return _usbTreeViewUseCase.Collect(outputPath, cancellationToken);
 
-            case CollectStateEnum.XmlAppxDeploymentServer:
+            case CollectStateEnum.AppXDeploymentServer:
                 return _appXDeploymentServerUseCase.Collect(outputPath, cancellationToken);
-            case CollectStateEnum.XmlAppxPackagingOM:
+            case CollectStateEnum.AppxPackagingOM:
                 return _appxPackagingOMUseCase.Collect(outputPath, cancellationToken);
                 
             case CollectStateEnum.MsiInstallLog:

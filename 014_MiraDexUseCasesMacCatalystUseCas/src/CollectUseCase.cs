@@ -217,7 +217,7 @@ public class CollectUseCase : ICollectUseCase
         // OutputZIP is filtered out here because zipping must wait until every other collector has
         // written its files. An empty or zip-only list makes this loop a no-op.
         await Parallel.ForEachAsync(
-            listUseCaseNeedToCollect.Where(x => x != CollectStateEnum.OutputZIP),
+            listUseCaseNeedToCollect.Where(x => x != CollectStateEnum.ZipFiles),
             parallelOptions, async (state, currentCancellationToken) =>
             {
                 currentCancellationToken.ThrowIfCancellationRequested();
@@ -245,7 +245,7 @@ public class CollectUseCase : ICollectUseCase
 
         // Runs only after the parallel loop has completed, so every collector's output is already
         // in the support folder when the archive is built.
-        if (listUseCaseNeedToCollect.Contains(CollectStateEnum.OutputZIP))
+        if (listUseCaseNeedToCollect.Contains(CollectStateEnum.ZipFiles))
         {
             cancellationToken.ThrowIfCancellationRequested();
 
@@ -265,7 +265,7 @@ public class CollectUseCase : ICollectUseCase
                 progress,
                 listUseCaseNeedToCollect.Count,
                 completedUseCaseCount,
-                CollectStateEnum.OutputZIP);
+                CollectStateEnum.ZipFiles);
         }
 
         _logger.LogInformation("Execute Collect Use Case end!");
@@ -315,7 +315,7 @@ public class CollectUseCase : ICollectUseCase
                 return _userDiagnosticReportsUseCase.Collect(outputPath, cancellationToken);
             case CollectStateEnum.EpocCamLogs:
                 return _epocCamLogsUseCase.Collect(outputPath, cancellationToken);
-            case CollectStateEnum.FullAppleSystemProfiler:
+            case CollectStateEnum.AppleSystemProfilerFull:
                 return _appleSystemProfilerFullUseCase.Collect(outputPath, cancellationToken);
             case CollectStateEnum.GameCaptureHdLibraryPermissions:
                 return _gameCaptureHdLibraryPermissionsUseCase.Collect(outputPath, cancellationToken);
@@ -355,7 +355,7 @@ public class CollectUseCase : ICollectUseCase
                 return _waveLinkSettingsUseCase.Collect(outputPath, cancellationToken);
             case CollectStateEnum.ObvotoLogs:
                 return _obvotoLogsUseCase.Collect(outputPath, cancellationToken);
-            case CollectStateEnum.StudioLog:
+            case CollectStateEnum.StudioLogs:
                 return _studioLogUseCase.Collect(outputPath, cancellationToken);
             case CollectStateEnum.WaveLink3:
                 return _waveLink3UseCase.Collect(outputPath, cancellationToken);
@@ -363,7 +363,7 @@ public class CollectUseCase : ICollectUseCase
                 return _waveLink3ConfigUseCase.Collect(outputPath, cancellationToken);
             case CollectStateEnum.Sentry:
                 return _sentryUseCase.Collect(outputPath, cancellationToken);
-            case CollectStateEnum.SetPermissions:
+            case CollectStateEnum.SetPermission:
                 return _setPermissionUseCase.Execute(outputPath, cancellationToken);
             // An unmapped state is logged and treated as finished, so it still counts toward
             // progress instead of failing the whole collection.

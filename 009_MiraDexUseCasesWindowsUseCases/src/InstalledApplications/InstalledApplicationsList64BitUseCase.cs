@@ -57,7 +57,7 @@ public class InstalledApplicationsList64BitUseCase : IInstalledApplicationsList6
         // versions rank as 0.0.
         var distinctApplications = installedApplications
             .GroupBy(app => app.Name)
-            .Select(group => group.OrderByDescending(app => Version.TryParse(app.Version, out var version) ? version : new Version(0, 0)).First())
+            .Select(group => group.OrderByDescending(app => System.Version.TryParse(app.Version, out var version) ? version : new System.Version(0, 0)).First())
             .OrderBy(app => app.Name)
             .ToList();
 

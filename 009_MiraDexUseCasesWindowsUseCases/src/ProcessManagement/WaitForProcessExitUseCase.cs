@@ -49,7 +49,7 @@ public class WaitForProcessExitUseCase : IWaitForProcessExitUseCase
             {
                 // GetProcessById throws ArgumentException when no process has this ID, which the
                 // first catch treats as already exited.
-                var process = Process.GetProcessById(processId);
+                var process = System.Diagnostics.Process.GetProcessById(processId);
                 if (process.HasExited)
                 {
                     _logger.LogInformation("Process (PID: {ProcessId}) has exited", processId);

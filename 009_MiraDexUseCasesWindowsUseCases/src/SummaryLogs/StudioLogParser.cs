@@ -125,8 +125,8 @@ internal sealed class StudioLogParser : LogParserBase
         }
 
         cw();
-        var micMatch = FindMsg(@"AudioCapture Access: microphone (\w+)").match;
-        var camMatch = FindMsg(@"VideoCapture Access: webcam (\w+)").match;
+        var micMatch = FindMsg(@"AudioCapture Access: microphone (\w+)").Match;
+        var camMatch = FindMsg(@"VideoCapture Access: webcam (\w+)").Match;
 
         cw(new string('-', W));
         cw("  PERMISSIONS");
@@ -147,7 +147,7 @@ internal sealed class StudioLogParser : LogParserBase
 
         // Group 2 is the text inside the parentheses before ", PID". Group 1 is the name before
         // the parentheses, and it is not used.
-        var deviceName = FindMsg(@"Created video device: (.+?) \((.+?), PID (\d+), Serial\s*(\S*)\)").match?.Groups[2].Value;
+        var deviceName = FindMsg(@"Created video device: (.+?) \((.+?), PID (\d+), Serial\s*(\S*)\)").Match?.Groups[2].Value;
 
         var obvotoDeviceLine = SystemField("Obvoto device");
         // The VID/PID pair is read from the system-info device line, not from the created-device
@@ -174,9 +174,9 @@ internal sealed class StudioLogParser : LogParserBase
             }
         }
 
-        var ven = FindMsg(@"PCI\\VEN_([0-9A-Fa-f]+)&DEV_([0-9A-Fa-f]+)").match;
+        var ven = FindMsg(@"PCI\\VEN_([0-9A-Fa-f]+)&DEV_([0-9A-Fa-f]+)").Match;
         var connection = ven != null ? $"VEN_{ven.Groups[1].Value} DEV_{ven.Groups[2].Value}" : null;
-        var initMatch = FindMsg(@"Initialization of (.+?) succeeded").match;
+        var initMatch = FindMsg(@"Initialization of (.+?) succeeded").Match;
 
         Dictionary<string, string> capsFirstConn = null;
         string capsFirstConnTimestamp = null;
@@ -248,27 +248,27 @@ internal sealed class StudioLogParser : LogParserBase
         }
 
         List<string> foundCountList = FindAllMsg(@"Found (\d+) firmware updates")
-            .Select(x => x.match.Groups[1].Value).ToList();
+            .Select(x => x.Match.Groups[1].Value).ToList();
 
         var driverSeenInPassthroughCheck = FindMsg(
-            @"doesn't support passthrough monitor functions - Driver version:\s*([\d.]+)").match?.Groups[1].Value;
+            @"doesn't support passthrough monitor functions - Driver version:\s*([\d.]+)").Match?.Groups[1].Value;
         var mcuSeenInPassthroughCheck = FindMsg(
-            @"doesn't support passthrough monitor functions - MCU firmware version:\s*(\S+)").match?.Groups[1].Value;
+            @"doesn't support passthrough monitor functions - MCU firmware version:\s*(\S+)").Match?.Groups[1].Value;
         var driverModelChecks = FindAllMsg(@"Driver: current version ([\d.]+), new version (\S+)");
         // Only the first DriverUpdateModel check is reported. The installed and offered versions
         // therefore come from the same log line.
-        var driverInstalledFromModel = driverModelChecks.Count > 0 ? driverModelChecks[0].match.Groups[1].Value : null;
-        var driverNewVersionOffered = driverModelChecks.Count > 0 ? driverModelChecks[0].match.Groups[2].Value : null;
+        var driverInstalledFromModel = driverModelChecks.Count > 0 ? driverModelChecks[0].Match.Groups[1].Value : null;
+        var driverNewVersionOffered = driverModelChecks.Count > 0 ? driverModelChecks[0].Match.Groups[2].Value : null;
         var sysinfoDriver = SystemField("Obvoto driver");
         var driverInDump = sysinfoDriver != null ? Regex.Match(sysinfoDriver, @"\(([\d.]+)\)") : null;
         var driverInstalled = driverInDump is { Success: true } ? driverInDump.Groups[1].Value : null;
 
         var serverNoMatchSummary = FindMsg(
-            @"No drivers found for device: VID=([0-9A-Fa-f]+), PID=([0-9A-Fa-f]+)").match;
+            @"No drivers found for device: VID=([0-9A-Fa-f]+), PID=([0-9A-Fa-f]+)").Match;
 
         Dictionary<string, object> serverData = null;
         var serverResponseMatch = FindMsg(
-            @"Response \[OK\] data: (\{.*\})\s*$").match;
+            @"Response \[OK\] data: (\{.*\})\s*$").Match;
 
         // The server response is matched by numeric VID/PID, so it is only searched when both
         // values were found in the system-info line.
@@ -471,7 +471,7 @@ internal sealed class StudioLogParser : LogParserBase
         var edidProps = new Dictionary<string, string>();
         // Group 0 is the whole match. The greedy ".*" runs to the last "}}" on the line, so the
         // entire JSON object reaches the parser.
-        var deviceInitMatch = FindMsg(@"\{\""event\"":\""device_initialized\"".*\}\}").match;
+        var deviceInitMatch = FindMsg(@"\{\""event\"":\""device_initialized\"".*\}\}").Match;
         if (deviceInitMatch != null)
         {
             try
@@ -497,7 +497,7 @@ internal sealed class StudioLogParser : LogParserBase
         }
 
         Match videoInitMatch = FindMsg(
-            @"Video Device: VideoDeviceInitialized: (\{.*\}) - initialization took: (\d+)ms").match;
+            @"Video Device: VideoDeviceInitialized: (\{.*\}) - initialization took: (\d+)ms").Match;
         if (videoInitMatch != null)
         {
             try
@@ -529,7 +529,7 @@ internal sealed class StudioLogParser : LogParserBase
         var customEdidMatched =
             FindAllMsg(@"Custom EDID matched: '([^']+)'");
         // Only the first "Custom EDID matched" line is reported.
-        var matchedEdidFile = customEdidMatched.Count > 0 ? customEdidMatched[0].match.Groups[1].Value : null;
+        var matchedEdidFile = customEdidMatched.Count > 0 ? customEdidMatched[0].Match.Groups[1].Value : null;
         var matchedProfile = matchedEdidFile != null
             ? Regex.Match(matchedEdidFile, @"Custom_EDID_([^.]+)\.bin")
             : null;
@@ -620,7 +620,7 @@ internal sealed class StudioLogParser : LogParserBase
         }
         cw();
 
-        var audioEnum = FindMsg(@"Enumerated initial AudioCapture devices \((\d+)\)").match;
+        var audioEnum = FindMsg(@"Enumerated initial AudioCapture devices \((\d+)\)").Match;
         var addedMicrophone = new List<string>();
         var seenMic = new HashSet<string>();
         foreach (LogRecord r in Records)

@@ -1,4 +1,3 @@
-using MiraDex.UseCases.SupportPackage;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;

@@ -129,10 +129,10 @@ namespace MiraDex.UseCases.Windows.UseCases.UpdateApplication
 
                 var oldVersionString = Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? string.Empty;
 
-                if (Version.TryParse(newVersionString, out var newVersion) &&
-                    Version.TryParse(oldVersionString, out var oldVersion) &&
-                    Version.TryParse(supportedOSVersionGT, out var supportedOSVersionGTVersion) &&
-                    Version.TryParse(supportedOSVersionLT, out var supportedOSVersionLTVersion))
+                if (System.Version.TryParse(newVersionString, out var newVersion) &&
+                    System.Version.TryParse(oldVersionString, out var oldVersion) &&
+                    System.Version.TryParse(supportedOSVersionGT, out var supportedOSVersionGTVersion) &&
+                    System.Version.TryParse(supportedOSVersionLT, out var supportedOSVersionLTVersion))
                 {
                     _logger.LogInformation("Current version: {CurrentVersion}, New version: {NewVersion}",
                         oldVersion, newVersion);
@@ -141,7 +141,7 @@ namespace MiraDex.UseCases.Windows.UseCases.UpdateApplication
                     {
                         OldVersion = oldVersion,
                         NewVersion = newVersion,
-                        Version = new Version(newVersion.Major, newVersion.Minor, newVersion.Build),
+                        Version = new System.Version(newVersion.Major, newVersion.Minor, newVersion.Build),
                         Build = newVersion.Revision.ToString(),
                         FileURL = fileURLs.TryGetValue(AppPlatform, out var fileURL) ? fileURL : string.Empty,
                         DownloadURL = downloadURL,
@@ -173,7 +173,7 @@ namespace MiraDex.UseCases.Windows.UseCases.UpdateApplication
             var queryParams = $"?osName=Windows" +
                               $"&osVersion={formattedOsVersion}&osPlatform={AppPlatform}&appVersion={Uri.EscapeDataString(appVersion)}&appPlatform={AppPlatform}&appLanguage={AppLanguage}";
 
-            return string.Format("https://updates.example/{0}/reporter/final/app-version-check.json.php", "windows") + queryParams;
+            return string.Format(MiraDex.Core.Constants.AppVersionCheckBaseUrl, "windows") + queryParams;
         }
     }
 }

@@ -7,6 +7,7 @@ public interface IIoregUseCase
 {
     /// <summary>
     /// Collect ioreg (ioreg -l > ioreg)
+    /// Writes ioreg output under the output path.
     /// </summary>
     Task Collect(string output, CancellationToken cancellationToken = default);
 

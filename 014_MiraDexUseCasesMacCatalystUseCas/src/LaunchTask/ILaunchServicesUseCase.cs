@@ -7,6 +7,7 @@ public interface ILaunchServicesUseCase
 {
     /// <summary>
     /// Collect Launch Services (launchctl list > LaunchServices.log)
+    /// Collects launch services data into the output path.
     /// </summary>
     Task Collect(string output, CancellationToken cancellationToken = default);
 }

@@ -34,7 +34,7 @@ public class LaunchItemsUseCase : ILaunchItemsUseCase
         _directorySystem = directorySystem;
     }
 
-    public Task UseCase(string output, CancellationToken cancellationToken = default)
+    public Task Collect(string output, CancellationToken cancellationToken = default)
     {
         _logger.LogInformation("Collect LaunchItems...");
 

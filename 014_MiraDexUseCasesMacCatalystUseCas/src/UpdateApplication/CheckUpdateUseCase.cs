@@ -216,6 +216,6 @@ public class CheckUpdateUseCase : ICheckUpdateUseCase
 
         // Final URL
         string platform = "mac";
-        return $"https://gc-updates.example/{platform}/reporter/final/app-version-check.json.php" + queryParams;
+        return string.Format(MiraDex.Core.Constants.AppVersionCheckBaseUrl, platform) + queryParams;
     }
 }

@@ -53,7 +53,12 @@ public class FileManager : IFileManager
         {
             return new FileAttributesModel
             {
-                Path = path, AbsolutePath = path, IsExist = false
+                Path = path, AbsolutePath = path, IsExist = false,
+                FileOwnerAccountId = 0, FileExtensionHidden = 0, FileSize = 0, FileGroupOwnerAccountId = 0,
+                FileCreationDate = DateTime.MinValue, FileOwnerAccountName = string.Empty, FileType = string.Empty,
+                FileGroupOwnerAccountName = string.Empty, FileModificationDate = DateTime.MinValue, NumericPermissions = 0,
+                SymbolicPermissions = string.Empty, IsSymbolicLink = false, IsAlias = false, LinkTarget = string.Empty,
+                IsDirectory = false
             };
         }
     }
