@@ -10,28 +10,8 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace MiraDex.Upgrader.ViewModels;
 
-public partial class UpgraderViewModel : ObservableObject
+public partial class UpgraderViewModel
 {
-    #region Observable Properties
-
-    /// <summary>
-    /// Drives whether the close option is shown to the user after a step fails.
-    /// </summary>
-    [ObservableProperty] private bool _isUpdateFailed;
-    [ObservableProperty] private string _statusText = string.Empty;
-    [ObservableProperty] private StepState _waitForAppCloseState;
-    [ObservableProperty] private StepState _downloadInstallerState;
-    [ObservableProperty] private StepState _runInstallerState;
-    [ObservableProperty] private string _waitForAppCloseStatusText = "Pending";
-    [ObservableProperty] private string _downloadInstallerStatusText = "Pending";
-    [ObservableProperty] private string _runInstallerStatusText = "Pending";
-    /// <summary>
-    /// Reset to zero by ResetSteps; no code shown here sets any other value.
-    /// </summary>
-    [ObservableProperty] private int _failedStepIndex;
-
-    #endregion
-
 
     private readonly ILogger<UpgraderViewModel> _logger;
     private readonly UpgradeArguments _args;

@@ -1,9 +1,7 @@
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using MiraDex.UI.Enums;
 using MiraDex.Upgrader.Common;
-using MiraDex.Upgrader.Enums;
 
 namespace MiraDex.Upgrader.ViewModels
 {
@@ -15,34 +13,38 @@ namespace MiraDex.Upgrader.ViewModels
         [ObservablePropertyAttribute]
         private string _statusText = localization.Checking_for_updates;
         
+        /// <summary>
+        /// Drives whether the close option is shown to the user after a step fails.
+        /// </summary>
         [ObservablePropertyAttribute]
         private bool _isUpdateFailed = false;
         
         // Binding property for current update step state
         [ObservablePropertyAttribute]
-        private UpdateStepState _waitForAppCloseState = UpdateStepState.InProgress;
+        private StepState _waitForAppCloseState = StepState.Active;
         
         /// <summary>
-        /// Only the first step starts InProgress; download and run stay Idle until the step before
+        /// Only the first step starts Active; download and run stay Pending until the step before
         /// them moves on.
         /// </summary>
         [ObservablePropertyAttribute]
-        private UpdateStepState _downloadInstallerState  = UpdateStepState.Idle;
+        private StepState _downloadInstallerState  = StepState.Pending;
         
         [ObservablePropertyAttribute]
-        private UpdateStepState _runInstallerState  = UpdateStepState.Idle;
+        private StepState _runInstallerState  = StepState.Pending;
         
         [ObservablePropertyAttribute]
-        private string? _waitForAppCloseStatusText;
+        private string _waitForAppCloseStatusText = "Pending";
         
         [ObservablePropertyAttribute]
-        private string? _downloadInstallerStatusText;
+        private string _downloadInstallerStatusText = "Pending";
         
         [ObservablePropertyAttribute]
-        private string? _runInstallerStatusText;
+        private string _runInstallerStatusText = "Pending";
         
         /// <summary>
         /// Set alongside IsUpdateFailed to mark which of the three steps failed.
+        /// Reset to zero by ResetSteps; UpgraderWindow.SetStepFailed sets the failed step.
         /// </summary>
         [ObservablePropertyAttribute]
         private int _failedStepIndex;

@@ -14,6 +14,7 @@ public partial class UpgraderWindow : Window
     {
         AddConverterResources();
         InitializeComponent();
+        Opened += UpgraderWindow_Opened;
     }
 
     private void AddConverterResources()

@@ -7,12 +7,6 @@ namespace MiraDex.Upgrader.Windows;
 
 public partial class UpgraderWindow : Window
 {
-    public UpgraderWindow()
-    {
-        InitializeComponent();
-        Opened += UpgraderWindow_Opened;
-    }
-
     private void UpgraderWindow_Opened(object? sender, EventArgs e)
     {
         ExecuteProcess();

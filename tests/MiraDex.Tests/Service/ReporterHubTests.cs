@@ -15,11 +15,11 @@ namespace MiraDex.Tests.Service;
 [Collection(ServiceTestCollection.Name)]
 public class ReporterHubTests(ServiceFixture service)
 {
-    private static string NewFolder(string name) => Directory.CreateDirectory(Path.Combine(TestHome.Path, "work", name + Guid.NewGuid().ToString("N")[..6])).FullName;
+    private string NewFolder(string name) => Directory.CreateDirectory(Path.Combine(service.Home, "work", name + Guid.NewGuid().ToString("N")[..6])).FullName;
 
-    private static void Write(string relativeToHome, string content = "x")
+    private void Write(string relativeToHome, string content = "<?xml version=\"1.0\"?><plist version=\"1.0\"><dict/></plist>")
     {
-        var path = Path.Combine(TestHome.Path, relativeToHome);
+        var path = Path.Combine(service.Home, relativeToHome);
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         File.WriteAllText(path, content);
     }
@@ -125,7 +125,7 @@ public class ReporterHubTests(ServiceFixture service)
         File.WriteAllBytes(file, new byte[1234]);
         Directory.CreateDirectory(Path.Combine(folder, "sub"));
 
-        Assert.Equal(Path.Combine(TestHome.Path, "Library"), (await service.Hub.ResolvePath("~/Library")).Result);
+        Assert.Equal(Path.Combine(service.Home, "Library"), (await service.Hub.ResolvePath("~/Library")).Result);
         Assert.Equal([file], await service.Hub.DirectoryGetFiles(folder));
         Assert.Equal([Path.Combine(folder, "sub")], await service.Hub.DirectoryGetDirectories(folder));
         Assert.Equal(1234, await service.Hub.GetFileSize(file));

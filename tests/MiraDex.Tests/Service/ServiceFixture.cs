@@ -13,7 +13,7 @@ namespace MiraDex.Tests.Service;
 
 /// <summary>
 /// Starts the support stand-in on a free loopback port and the background service as its own
-/// program (its apphost, so that it finds appsettings.json beside itself), pointed at the stand-in,
+/// program with its own HOME (its apphost, so that it finds appsettings.json beside itself), pointed at the stand-in,
 /// then connects 011's client the way 001's DependencyInjection builds it.
 /// </summary>
 public sealed class ServiceFixture : IAsyncLifetime
@@ -21,6 +21,11 @@ public sealed class ServiceFixture : IAsyncLifetime
     private readonly List<Process> _processes = [];
 
     public string StandInUrl { get; private set; } = string.Empty;
+
+    /// <summary>
+    /// The service's own HOME, apart from the one the in-process tests use.
+    /// </summary>
+    public string Home { get; } = Directory.CreateTempSubdirectory("miradex-service-home-").FullName;
 
     public string InstallersDirectory { get; } = Directory.CreateTempSubdirectory("miradex-installers-").FullName;
 
@@ -77,6 +82,7 @@ public sealed class ServiceFixture : IAsyncLifetime
             startInfo.ArgumentList.Add(argument);
         }
 
+        startInfo.Environment["HOME"] = Home;
         startInfo.Environment["SupportReporterBaseUrl"] = StandInUrl;
         startInfo.Environment["AppVersionCheckBaseUrl"] = StandInUrl + "/{0}/reporter/final/app-version-check.json.php";
         _processes.Add(Process.Start(startInfo)!);
