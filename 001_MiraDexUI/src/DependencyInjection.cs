@@ -9,6 +9,7 @@ using MiraDex.UI.ViewModels;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
+using Constants = MiraDex.Core.Constants;
 
 namespace MiraDex.UI;
 

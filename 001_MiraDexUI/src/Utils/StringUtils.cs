@@ -5,7 +5,7 @@ namespace MiraDex.UI.Utils
 {
     public static class StringUtils
     {
-        public static string TrimAdvanced(string text)
+        public static string TrimAdvanced(this string text)
         {
             // This throws on null text, so the later null checks never come into play.
             text = text.Trim();

@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Constants = MiraDex.Core.Constants;
 
 namespace MiraDex.UI.ViewModels
 {

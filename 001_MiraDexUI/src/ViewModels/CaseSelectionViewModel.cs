@@ -17,6 +17,7 @@ using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Constants = MiraDex.Core.Constants;
 
 namespace MiraDex.UI.ViewModels
 {

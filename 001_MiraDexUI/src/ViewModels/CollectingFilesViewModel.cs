@@ -16,6 +16,7 @@ using MiraDex.Core.WebSocket;
 using MiraDex.UI.Common;
 using MiraDex.UI.Models;
 using MiraDex.UI.Utils;
+using Constants = MiraDex.Core.Constants;
 
 namespace MiraDex.UI.ViewModels;
 
@@ -131,7 +132,7 @@ public partial class CollectingFilesViewModel : ViewModelBase
         // carrying a real state are passed on to UpdateProgressEvent listeners.
         CollectFilesPercentage = e.PercentageComplete;
 
-        if (e.AdditionContent == CollectStateEnum.None)
+        if (e.AdditionContent == CollectStateEnum.Unknown)
         {
             return;
         }
@@ -230,8 +231,8 @@ public partial class CollectingFilesViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// The groups and their order depend on the platform. On Windows, BSOD is appended to
-    /// CaseInformation only while IsBsodDumpsChecked is true, which is why this is rebuilt when
+    /// The groups and their order depend on the platform. On Windows, BSOD (Minidump) is appended to
+    /// SystemLogData only while IsBsodDumpsChecked is true, which is why this is rebuilt when
     /// that choice changes.
     /// </summary>
     private Dictionary<CollectGroupEnum, List<CollectStateEnum>> GetCollectStateGroup()
@@ -240,139 +241,140 @@ public partial class CollectingFilesViewModel : ViewModelBase
 
         if (Constants.IsWindows)
         {
-            output.Add(key: CollectGroupEnum.SystemInformation,
+            output.Add(key: CollectGroupEnum.SystemInfo,
                 new List<CollectStateEnum>
                 {
-                    CollectStateEnum.EVTX_APP
-                    , CollectStateEnum.SYSTEM_INFO
-                    , CollectStateEnum.INSTALLED_APPLICATIONS
-                    , CollectStateEnum.EVTX_SETUP
-                    , CollectStateEnum.EVTX_SYSTEM
-                    , CollectStateEnum.EVTX_WINDOWS_DEFENDER_OPERATIONAL
-                    , CollectStateEnum.RUNNING_PROCESSES
-                    , CollectStateEnum.EVTX_MIC
-                    , CollectStateEnum.EVTX_MONARK
-                    , CollectStateEnum.EVTX_BBFW
+                    CollectStateEnum.SystemInfo
+                    , CollectStateEnum.SystemInfoLog
+                    , CollectStateEnum.DirectXDiagnosisInfo
+                    , CollectStateEnum.InstalledApplicationsList
+                    , CollectStateEnum.InstalledApplicationsList64Bit
+                    , CollectStateEnum.InstalledUpdates
+                    , CollectStateEnum.ProcessList
+                    , CollectStateEnum.PerformanceLog
                 });
 
             var listItem = new List<CollectStateEnum>
             {
-                CollectStateEnum.SIGNATURE_INSTALL
-                , CollectStateEnum.TXT_DPINST_WIN10_X64
-                , CollectStateEnum.TXT_DPINST_WIN10_X86
-                , CollectStateEnum.TXT_DPINST_WIN11_X64
-                , CollectStateEnum.TXT_INSTALL_COMMON
-                , CollectStateEnum.TXT_INSTALLER
-                , CollectStateEnum.TXT_WAVE_RT
-                , CollectStateEnum.TXT_UPDATELOG
-                , CollectStateEnum.UP_EMSPICKERSETTINGS
-                , CollectStateEnum.INVENTORY_APPLICATION_FILE
-                , CollectStateEnum.INVENTORY_DEVICE_FILE
-                , CollectStateEnum.VISUAL_DEPENDENCY
+                CollectStateEnum.AppEventLog
+                , CollectStateEnum.SystemEventLog
             };
 
             if (IsBsodDumpsChecked)
             {
-                listItem.Add(CollectStateEnum.BSOD);
+                listItem.Add(CollectStateEnum.Minidump);
             }
 
-            output.Add(key: CollectGroupEnum.CaseInformation, listItem);
+            output.Add(key: CollectGroupEnum.SystemLogData, listItem);
 
-            output.Add(key: CollectGroupEnum.DeviceInformation,
+            output.Add(key: CollectGroupEnum.InstallationLogs,
                 new List<CollectStateEnum>
                 {
-                    CollectStateEnum.SCREENSHOT_UI_APPLICATION
-                    , CollectStateEnum.SCREENSHOT_UI_DRIVERS
-                    , CollectStateEnum.SCREENSHOT_UI_DRIVERS_POPUP
-                    , CollectStateEnum.DRIVER
+                    CollectStateEnum.DeviceInstallLog
+                    , CollectStateEnum.AppXDeploymentServer
+                    , CollectStateEnum.AppxPackagingOM
+                    , CollectStateEnum.MsiInstallLog
+                    , CollectStateEnum.SetupInstallLog
+                    , CollectStateEnum.InnoSetupLog
                 });
 
-            output.Add(key: CollectGroupEnum.DeviceAlert,
+            output.Add(key: CollectGroupEnum.DeviceInfo,
                 new List<CollectStateEnum>
                 {
-                    CollectStateEnum.USB_TABLE_DATA_LOCATION
-                    , CollectStateEnum.USB_TABLE_FILES
-                    , CollectStateEnum.USB_TABLE_SESSIONS
-                });
-
-            output.Add(key: CollectGroupEnum.UsbInformation,
-                new List<CollectStateEnum>
-                {
-                    CollectStateEnum.USB_DEVICES
-                    , CollectStateEnum.USB_CONTROLLERS
-                    , CollectStateEnum.USB_HUBS
+                    CollectStateEnum.DeviceLog
+                    , CollectStateEnum.UsbTree
+                    , CollectStateEnum.UsbTreeView
                 });
 
             output.Add(key: CollectGroupEnum.ApplicationLogs,
                 new List<CollectStateEnum>
                 {
-                    CollectStateEnum.APPLICATION_LOGS
+                    CollectStateEnum.Obvoto
+                    , CollectStateEnum.Studio
+                    , CollectStateEnum.StudioSummaryLogs
+                    , CollectStateEnum.WaveLink3
+                    , CollectStateEnum.WaveLink3SummaryLogs
+                    , CollectStateEnum.WaveCast
+                    , CollectStateEnum.WaveCastSummaryLogs
+                    , CollectStateEnum.StreamDeckPluginLogs
+                    , CollectStateEnum.ObsStudio
+                    , CollectStateEnum.StreamLabObs
+                    , CollectStateEnum.ProgramData
+                    , CollectStateEnum.ProgramDataXSplit
+                    , CollectStateEnum.Sentry
                 });
         }
         else
         {
-            output.Add(key: CollectGroupEnum.SystemInformation,
+            output.Add(key: CollectGroupEnum.SystemInfo,
                 new List<CollectStateEnum>
                 {
-                    CollectStateEnum.FILE_ERROR
-                    , CollectStateEnum.FILE_OUTPUT
-                    , CollectStateEnum.FILE_ANALYTICS
-                    , CollectStateEnum.FILE_SYSLOG
-                    , CollectStateEnum.TXT_INSTALL
-                    , CollectStateEnum.UP_BINARY
-                    , CollectStateEnum.UP_EVENTMANAGERDLL
-                    , CollectStateEnum.UP_PREFERENCES
-                    , CollectStateEnum.UP_SETTINGS
-                    , CollectStateEnum.SCREENSHOT_UI_SETTINGS
-                    , CollectStateEnum.SCREENSHOT_DRIVERS_TAB
-                    , CollectStateEnum.SCREENSHOT_UI_PPSS_PROFILE
-                    , CollectStateEnum.SCREENSHOT_UI_PPSS_IMPORT_CONFIGURATION
-                    , CollectStateEnum.INSTALLED_APPLICATIONS
-                    , CollectStateEnum.SYSTEM_INFO
-                    , CollectStateEnum.FILE_CRASH_LOG
-                    , CollectStateEnum.FILE_PANIC_LOG
-                    , CollectStateEnum.KEXT_LIST
-                    , CollectStateEnum.LAUNCH_AGENTS
-                    , CollectStateEnum.LAUNCH_DAEMONS
-                    , CollectStateEnum.SYSTEM_EXTENSIONS
-                    , CollectStateEnum.RUNNING_PROCESSES
-                    , CollectStateEnum.AUDIO_DEVICES
+                    CollectStateEnum.AppleSystemProfiler
+                    , CollectStateEnum.AppleSystemProfilerFull
+                    , CollectStateEnum.AppleSystemProfilerLogs
+                    , CollectStateEnum.LaunchItems
+                    , CollectStateEnum.LaunchServices
+                    , CollectStateEnum.QuickTimeComponents
+                    , CollectStateEnum.UserQuickTimeComponents
                 });
 
-            output.Add(key: CollectGroupEnum.NetworkInformation,
+            output.Add(key: CollectGroupEnum.SystemLogData,
                 new List<CollectStateEnum>
                 {
-                    CollectStateEnum.NETWORK_INTERFACES,
-                    CollectStateEnum.NETWORK_CONFIGURATION
+                    CollectStateEnum.SystemLog
+                    , CollectStateEnum.CrashReporter
+                    , CollectStateEnum.UserCrashReporter
+                    , CollectStateEnum.DiagnosticReports
+                    , CollectStateEnum.DiagnosticReportsRetired
+                    , CollectStateEnum.UserDiagnosticReports
                 });
 
-            output.Add(key: CollectGroupEnum.CaseInformation,
+            output.Add(key: CollectGroupEnum.Ioreg,
                 new List<CollectStateEnum>
                 {
-                    CollectStateEnum.PKG_INSTALL_LOG
-                    , CollectStateEnum.PKG_RECEIPTS
-                    , CollectStateEnum.INSTALL_HISTORY
-                    , CollectStateEnum.SIGNATURE_APP
-                    , CollectStateEnum.SIGNATURE_DRIVER
-                    , CollectStateEnum.CODESIGN_VERIFY
-                    , CollectStateEnum.SPCTL_ASSESS
-                    , CollectStateEnum.QUARANTINE_INFO
-                    , CollectStateEnum.APP_BUNDLE_INFO
-                    , CollectStateEnum.PLUGIN_LIST
+                    CollectStateEnum.Ioreg
                 });
 
-            output.Add(key: CollectGroupEnum.DiagnosticReports,
+            output.Add(key: CollectGroupEnum.DeviceInfo,
                 new List<CollectStateEnum>
                 {
-                    CollectStateEnum.DIAGNOSTIC_REPORTS
+                    CollectStateEnum.CameraHubAppSettings
+                    , CollectStateEnum.CameraHubPreferences
+                    , CollectStateEnum.CameraHubSettings
+                    , CollectStateEnum.ControlCenterPreferences
+                    , CollectStateEnum.GameCaptureHdLibraryPermissions
+                    , CollectStateEnum.GameCaptureHdLibraryStructure
+                    , CollectStateEnum.GameCaptureHdPreferences
+                    , CollectStateEnum.StreamDeckPreferences
+                    , CollectStateEnum.VideoCapturePreferences
+                    , CollectStateEnum.WaveLinkPreferences
+                    , CollectStateEnum.WaveLinkSettings
+                    , CollectStateEnum.WaveLink3Config
+                    , CollectStateEnum.ThunderboltDockUtilityPreferences
                 });
 
             output.Add(key: CollectGroupEnum.ApplicationLogs,
                 new List<CollectStateEnum>
                 {
-                    CollectStateEnum.APPLICATION_LOGS
+                    CollectStateEnum.StudioLogs
+                    , CollectStateEnum.WaveLink3
+                    , CollectStateEnum.StreamDeckPluginLogs
+                    , CollectStateEnum.EpocCamLogs
+                    , CollectStateEnum.ObsLinkApplicationSupport
+                    , CollectStateEnum.ScreenLinkLogs
+                    , CollectStateEnum.SparkleUpdateLog
+                    , CollectStateEnum.Sentry
+                });
+
+            output.Add(key: CollectGroupEnum.ObvotoLogs,
+                new List<CollectStateEnum>
+                {
+                    CollectStateEnum.ObvotoLogs
                 });
         }
+
+        // The service zips the support folder after every other state; it is sent last.
+        output.Add(key: CollectGroupEnum.ZipFiles, new List<CollectStateEnum> { CollectStateEnum.ZipFiles });
 
         return output;
     }

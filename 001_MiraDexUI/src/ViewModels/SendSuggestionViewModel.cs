@@ -10,6 +10,7 @@ using MiraDex.Core.Plugins.Logger;
 using MiraDex.Core.WebSocket;
 using MiraDex.UI.Common;
 using MiraDex.UI.Utils;
+using Constants = MiraDex.Core.Constants;
 
 namespace MiraDex.UI.ViewModels;
 

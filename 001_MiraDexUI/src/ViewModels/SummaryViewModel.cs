@@ -220,7 +220,7 @@ public partial class SummaryViewModel : ViewModelBase
             sourceDirectoryName,
             destinationArchiveFileName
           ).ConfigureAwait(false);
-        if (response.Status != ObvotoHubResponseStatusEnum.Ok)
+        if (response.Status != ObvotoHubResponseStatusEnum.Success)
         {
           _logger.LogInformation(
             "Failed to zip support info, received response: {@response}",

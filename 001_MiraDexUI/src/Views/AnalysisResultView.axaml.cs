@@ -661,7 +661,7 @@ public partial class AnalysisResultView : UserControl
         return new FormattedText(text,
             System.Globalization.CultureInfo.CurrentCulture,
             FlowDirection.LeftToRight,
-            new Typeface("avares://MiraDex.UI/Assets/Fonts/UniversNextPro/UniversNextPro-Medium.otf#Univers Next Pro"),
+            new Typeface("avares://Avalonia.Fonts.Inter/Assets#Inter"),
             16,
             Brushes.White)
         .Width;

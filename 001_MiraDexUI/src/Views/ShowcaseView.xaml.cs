@@ -1,6 +1,7 @@
 using System;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
+using MiraDex.Core.Models;
 using MiraDex.UI.Utils;
 
 namespace MiraDex.UI.Views;

@@ -15,17 +15,8 @@ namespace MiraDex.UI.Windows;
 /// Dialog shown on app close. While it is open, the main window's MainViewModel shows a dimming
 /// overlay; the Opened and Closed handlers keep that flag in step.
 /// </summary>
-public class SaveAppStateQuestionWindow : Window
+public partial class SaveAppStateQuestionWindow : Window
 {
-    #region Avalonia UI Components
-
-    [NotNull] internal ObvotoIconButton PART_CloseButton { get; private set; } = null!;
-    [NotNull] internal ObvotoButton PART_DiscardButton { get; private set; } = null!;
-    [NotNull] internal ObvotoButton PART_NoButton { get; private set; } = null!;
-    [NotNull] internal ObvotoButton PART_YesButton { get; private set; } = null!;
-
-    #endregion Avalonia UI Components
-
     public SaveAppStateQuestionWindow()
     {
         InitializeComponent();
@@ -90,21 +81,4 @@ public class SaveAppStateQuestionWindow : Window
     }
 
     #endregion Event Handlers
-
-    #region Avalonia UI Utilities
-
-    [DynamicDependency(DynamicallyAccessedMemberTypes.All, typeof(SaveAppStateQuestionWindow))]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml) AvaloniaXamlLoader.Load(this);
-        PART_CloseButton = this.FindNameScope()!.Find<ObvotoIconButton>(nameof(PART_CloseButton))!;
-        PART_DiscardButton =
-            this.FindNameScope()!.Find<ObvotoButton>(nameof(PART_DiscardButton))!;
-        PART_NoButton =
-            this.FindNameScope()!.Find<ObvotoButton>(nameof(PART_NoButton))!;
-        PART_YesButton =
-            this.FindNameScope()!.Find<ObvotoButton>(nameof(PART_YesButton))!;
-    }
-
-    #endregion Avalonia UI Utilities
 }

@@ -140,7 +140,7 @@ public class ObvotoChipPopover : TemplatedControl
     {
         base.OnApplyTemplate(e);
 
-        var _body = e.NameScope.Find<Panel>(BodyContainerName);
+        var _body = e.NameScope.Find<Avalonia.Controls.Panel>(BodyContainerName);
 
         // Assumes the template contains a Panel named PART_Body; if it is missing this throws.
         // Re-applying the template adds another body panel and replaces _stackPanelBody.
@@ -155,7 +155,7 @@ public class ObvotoChipPopover : TemplatedControl
 
     #region Private Methods
 
-    private void GeneratePartBody(Panel body)
+    private void GeneratePartBody(Avalonia.Controls.Panel body)
     {
         _stackPanelBody = new StackPanel
         {

@@ -18,7 +18,7 @@ namespace MiraDex.UI.Controls.Icons
             set => SetValue(DataProperty, value);
         }
 
-        private Svg? _svgControl;
+        private Avalonia.Svg.Skia.Svg? _svgControl;
 
         /// <summary>
         /// Runs again whenever a new template is applied, so the part reference is refreshed and
@@ -28,7 +28,7 @@ namespace MiraDex.UI.Controls.Icons
         {
             base.OnApplyTemplate(e);
 
-            _svgControl = e.NameScope.Find<Svg>("PART_Svg");
+            _svgControl = e.NameScope.Find<Avalonia.Svg.Skia.Svg>("PART_Svg");
             UpdateSvgCss();
         }
 
@@ -63,7 +63,7 @@ namespace MiraDex.UI.Controls.Icons
             }
 
             // Does nothing until the template supplies a part named PART_Svg.
-            _svgControl?.SetValue(Svg.CssProperty, $"path {{ fill: {color}; }}");
+            _svgControl?.SetValue(Avalonia.Svg.Skia.Svg.CssProperty, $"path {{ fill: {color}; }}");
         }
     }
 }

@@ -239,7 +239,7 @@ public class ObvotoParallelProgress : TemplatedControl
             
             // If the resource is missing or is not path data, the indicator shows an empty green
             // circle.
-            if (TryFindResource("IconCheckmark_M_Outlined", ActualThemeVariant, out var check) && check is string checkData)
+            if (this.TryFindResource("IconCheckmark_M_Outlined", ActualThemeVariant, out var check) && check is string checkData)
             {
                 checkmarkIcon.Data = checkData;
             }
@@ -256,7 +256,7 @@ public class ObvotoParallelProgress : TemplatedControl
                 Child = checkmarkIcon
             };
 
-            var iconContainer = new Panel
+            var iconContainer = new Avalonia.Controls.Panel
             {
                 Width = 20, 
                 Height = 20,
@@ -394,7 +394,7 @@ public class ObvotoParallelProgress : TemplatedControl
         // progress.
         return group switch
         {
-            CollectGroupEnum.Post => LanguageUtils.GetLanguageResource("CollectingStatusCompressing"), //Compressing
+            CollectGroupEnum.ZipFiles => LanguageUtils.GetLanguageResource("CollectingStatusCompressing"), //Compressing
             _ => LanguageUtils.GetLanguageResource("CollectingStatusCollecting") //Collecting
         };
     }
@@ -405,7 +405,7 @@ public class ObvotoParallelProgress : TemplatedControl
     /// </summary>
     private IBrush GetBrush(string resourceKey)
     {
-        if (TryFindResource(resourceKey, ActualThemeVariant, out var brush) && brush is Color color) return new SolidColorBrush(color);
+        if (this.TryFindResource(resourceKey, ActualThemeVariant, out var brush) && brush is Color color) return new SolidColorBrush(color);
         return Brushes.Transparent;
     }
 }

@@ -1,0 +1,3 @@
+namespace MiraDex.UI.Controls.Card;
+
+public enum ObvotoCardSizeEnum { M, L }

@@ -1,0 +1,3 @@
+namespace MiraDex.UI.Controls.CheckBox;
+
+public enum ObvotoCheckBoxVariantEnum { Standard, Accent }

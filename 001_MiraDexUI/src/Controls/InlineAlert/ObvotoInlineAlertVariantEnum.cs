@@ -1,0 +1,3 @@
+namespace MiraDex.UI.Controls.InlineAlert;
+
+public enum ObvotoInlineAlertVariantEnum { Info }

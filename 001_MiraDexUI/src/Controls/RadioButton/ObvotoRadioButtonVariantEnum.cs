@@ -1,0 +1,3 @@
+namespace MiraDex.UI.Controls.RadioButton;
+
+public enum ObvotoRadioButtonVariantEnum { Standard }

@@ -1,0 +1,3 @@
+namespace MiraDex.UI.Controls.Textarea;
+
+public enum ObvotoTextareaSizeEnum { S, M }

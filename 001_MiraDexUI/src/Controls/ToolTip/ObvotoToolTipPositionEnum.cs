@@ -1,0 +1,3 @@
+namespace MiraDex.UI.Controls.ToolTip;
+
+public enum ObvotoToolTipPositionEnum { None, Top }
