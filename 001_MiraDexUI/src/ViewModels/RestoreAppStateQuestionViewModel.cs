@@ -114,8 +114,9 @@ public partial class RestoreAppStateQuestionViewModel : ViewModelBase
                 _router.GoTo<SummaryViewModel>();
                 break;
             case "GG":
+                // View Files is a dialog of the Summary screen, not a route: resume on Summary.
                 _logger.LogInformation("Navigating to View Files screen");
-                _router.GoTo<ViewFilesViewModel>();
+                _router.GoTo<SummaryViewModel>();
                 break;
             case "HH":
                 _logger.LogInformation("Navigating to Upload And Wait screen");

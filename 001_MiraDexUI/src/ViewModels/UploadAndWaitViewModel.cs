@@ -339,6 +339,7 @@ namespace MiraDex.UI.ViewModels
             }
 
             GetUploadUrlResponse = getUploadUrl.Result;
+            _memoryStorage.GetUploadUrlRequest.TimestampId = getUploadUrl.Result.TimestampId;
             IsPreparingSuccess = true;
         }
 

@@ -13,7 +13,7 @@ namespace MiraDex.Tests.Service;
 
 /// <summary>
 /// Starts the support stand-in on a free loopback port and the background service as its own
-/// program with its own HOME (its apphost, so that it finds appsettings.json beside itself), pointed at the stand-in,
+/// program (its apphost, so that it finds appsettings.json beside itself), pointed at the stand-in,
 /// then connects 011's client the way 001's DependencyInjection builds it.
 /// </summary>
 public sealed class ServiceFixture : IAsyncLifetime
@@ -23,9 +23,10 @@ public sealed class ServiceFixture : IAsyncLifetime
     public string StandInUrl { get; private set; } = string.Empty;
 
     /// <summary>
-    /// The service's own HOME, apart from the one the in-process tests use.
+    /// The service's HOME: the test run's own, as in the app, where the window and the service are one
+    /// process, so the temp folder the window names is the one the service makes.
     /// </summary>
-    public string Home { get; } = Directory.CreateTempSubdirectory("miradex-service-home-").FullName;
+    public string Home => TestHome.Path;
 
     public string InstallersDirectory { get; } = Directory.CreateTempSubdirectory("miradex-installers-").FullName;
 
@@ -72,6 +73,13 @@ public sealed class ServiceFixture : IAsyncLifetime
             process.Kill(entireProcessTree: true);
             await process.WaitForExitAsync();
         }
+
+        // What the service leaves in the shared HOME goes with it, its collections and its device id:
+        // the Mac tests collect from this HOME after.
+        if (Directory.Exists(Constants.MacTempDirectory))
+            Directory.Delete(Constants.MacTempDirectory, true);
+        if (File.Exists(Path.Combine(Home, "Library/Preferences/com.obvoto.reporter.plist")))
+            File.Delete(Path.Combine(Home, "Library/Preferences/com.obvoto.reporter.plist"));
     }
 
     private void Start(string fileName, params string[] arguments)
