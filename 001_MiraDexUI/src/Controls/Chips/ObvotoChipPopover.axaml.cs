@@ -43,6 +43,11 @@ public class ObvotoChipPopover : TemplatedControl
         set => SetValue(ItemsProperty, value);
     }
 
+    public ObvotoChipPopover()
+    {
+        SetCurrentValue(ItemsProperty, new ObservableCollection<ObvotoChipPopoverItemModel>());
+    }
+
     /// <summary>
     /// Derived from the live child controls rather than from Items' IsChecked values, matching each
     /// control's Name back to an item's LanguageKey. Returns an empty list before the template is
