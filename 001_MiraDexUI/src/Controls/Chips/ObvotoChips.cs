@@ -22,8 +22,8 @@ public class ObvotoChips : TemplatedControl
     #region Properties
 
     /// <summary>
-    /// The default collection is created once at registration, so every chip that never sets Items
-    /// shares that same instance.
+    /// The default collection is created once at registration; each chip replaces it with its own
+    /// instance in the constructor.
     /// </summary>
     public static readonly StyledProperty<ObservableCollection<ObvotoChipPopoverItemModel>> ItemsProperty =
                 AvaloniaProperty.Register<ObvotoChips, ObservableCollection<ObvotoChipPopoverItemModel>>(nameof(Items), new ObservableCollection<ObvotoChipPopoverItemModel>());
@@ -200,6 +200,11 @@ public class ObvotoChips : TemplatedControl
     #endregion Methods
 
     #region Lifecycle
+    public ObvotoChips()
+    {
+        SetCurrentValue(ItemsProperty, new ObservableCollection<ObvotoChipPopoverItemModel>());
+    }
+
     /// <summary>
     /// Handlers are detached from the previous popover first so a re-applied template does not
     /// leave duplicate subscriptions.
