@@ -85,8 +85,7 @@ namespace MiraDex.UI.Controls.DropZone
         }
         
         /// <summary>
-        /// The default collection instance is shared by every ObvotoDropZone that never assigns its
-        /// own Items, so files added in one such control show up in the others.
+        /// Each ObvotoDropZone starts with its own empty collection unless Items is assigned.
         /// </summary>
         public static readonly StyledProperty<ObservableCollection<ObvotoDropZoneItemModel>> ItemsProperty =
             AvaloniaProperty.Register<ObvotoDropZone, ObservableCollection<ObvotoDropZoneItemModel>>(
@@ -142,6 +141,7 @@ namespace MiraDex.UI.Controls.DropZone
             AddHandler(DragDrop.DragLeaveEvent, DropArea_DragLeave, RoutingStrategies.Direct | RoutingStrategies.Bubble);
             AddHandler(DragDrop.DropEvent, DropArea_Drop, RoutingStrategies.Direct | RoutingStrategies.Bubble);
             _filePickerTitle = LanguageUtils.GetLanguageResource<string>("DropZoneTitleText") ?? string.Empty;
+            SetCurrentValue(ItemsProperty, new ObservableCollection<ObvotoDropZoneItemModel>());
             // System.Timers.Timer fires on a thread-pool thread, which is why the elapsed handler
             // marshals back to the UI thread.
             _resetStatusTimer = new Timer(ResetStatusTimerInterval);
@@ -275,7 +275,7 @@ namespace MiraDex.UI.Controls.DropZone
         }
 
         /// <summary>
-        /// Checks run in order count, size, extension, then content hash, so the file is only read
+        /// Checks run in order count, existence, size, extension, then content hash, so the file is only read
         /// for hashing once the cheap checks pass. Each rejection calls StartTimerToResetStatus and
         /// continues with the next path.
         /// </summary>
@@ -287,8 +287,8 @@ namespace MiraDex.UI.Controls.DropZone
             using var md5 = MD5.Create();
             foreach (var filePath in listFilePath)
             {
-                // FileInfo.Length throws FileNotFoundException if the path no longer exists, and
-                // nothing here catches it.
+                // FileInfo.Length throws FileNotFoundException if the path no longer exists, so
+                // existence is checked before it is read.
                 var fileInfo = new FileInfo(filePath);
 
                 #region Checks
@@ -299,6 +299,13 @@ namespace MiraDex.UI.Controls.DropZone
                 {
                     StartTimerToResetStatus(fileInfo.Name);
                     
+                    continue;
+                }
+
+                if (!fileInfo.Exists)
+                {
+                    StartTimerToResetStatus(fileInfo.Name);
+
                     continue;
                 }
 
