@@ -10,7 +10,7 @@ namespace MiraDex.UI.Controls.Progress
     public class ObvotoProgressRing : ProgressRing
     {
         public static readonly StyledProperty<ObvotoProgressContextEnum> ContextProperty =
-            AvaloniaProperty.Register<ObvotoProgressBar, ObvotoProgressContextEnum>(nameof(Context), ObvotoProgressContextEnum.Solid);
+            AvaloniaProperty.Register<ObvotoProgressRing, ObvotoProgressContextEnum>(nameof(Context), ObvotoProgressContextEnum.Solid);
 
         public ObvotoProgressContextEnum Context
         {
@@ -22,7 +22,7 @@ namespace MiraDex.UI.Controls.Progress
         /// No coercion or validation is registered, so zero or negative layers are stored as given.
         /// </summary>
         public static readonly StyledProperty<int> LayerProperty =
-            AvaloniaProperty.Register<ObvotoProgressBar, int>(nameof(Layer), 1);
+            AvaloniaProperty.Register<ObvotoProgressRing, int>(nameof(Layer), 1);
 
         public int Layer
         {
@@ -31,7 +31,7 @@ namespace MiraDex.UI.Controls.Progress
         }
 
         public static readonly StyledProperty<ObvotoProgressSizeEnum> SizeProperty =
-            AvaloniaProperty.Register<ObvotoProgressBar, ObvotoProgressSizeEnum>(nameof(Size), ObvotoProgressSizeEnum.M);
+            AvaloniaProperty.Register<ObvotoProgressRing, ObvotoProgressSizeEnum>(nameof(Size), ObvotoProgressSizeEnum.M);
 
         public ObvotoProgressSizeEnum Size
         {
@@ -40,7 +40,7 @@ namespace MiraDex.UI.Controls.Progress
         }
 
         public static readonly StyledProperty<ObvotoProgressVariantEnum> VariantProperty =
-            AvaloniaProperty.Register<ObvotoProgressBar, ObvotoProgressVariantEnum>(nameof(Variant), ObvotoProgressVariantEnum.Standard);
+            AvaloniaProperty.Register<ObvotoProgressRing, ObvotoProgressVariantEnum>(nameof(Variant), ObvotoProgressVariantEnum.Standard);
 
         public ObvotoProgressVariantEnum Variant
         {
