@@ -151,6 +151,7 @@ public partial class CollectingFilesViewModel : ViewModelBase
         }
 
         _logger.LogInformation("Start the collect files process");
+        IsCancelled = false;
         IsCollectFileSuccess = false;
         ErrorCode = null;
 
