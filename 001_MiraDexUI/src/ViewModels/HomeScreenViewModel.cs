@@ -148,7 +148,7 @@ public partial class HomeScreenViewModel : ViewModelBase
             (result?.NewVersion == null, (Action)(() => _logger.LogError("Failed to get the version of application from the server"))),
             (result?.NewVersion <= result?.OldVersion, () => _logger.LogInformation("New version is less than or equal to old version")),
             (result?.SupportedOSVersionGT > currentOsVersion, () => _logger.LogInformation("The current OS version is less than the minimum supported OS version")),
-            (result?.SupportedOSVersionLT < currentOsVersion, () => _logger.LogInformation("The current OS version is greater than the maximum supported OS version")),
+            (result?.SupportedOSVersionLT is not null && result.SupportedOSVersionLT < currentOsVersion, () => _logger.LogInformation("The current OS version is greater than the maximum supported OS version")),
             (string.IsNullOrEmpty(result?.DownloadURL), () => _logger.LogInformation("No download URL available for the current platform/architecture"))
         };
 
