@@ -214,12 +214,12 @@ public partial class SummaryViewModel : ViewModelBase
           response = await _reporterMessageClient.HubServerWindows.ZipDirectory(
             sourceDirectoryName,
             destinationArchiveFileName
-          ).ConfigureAwait(false);
+          );
         else
           response = await _reporterMessageClient.HubServerMac.ZipDirectory(
             sourceDirectoryName,
             destinationArchiveFileName
-          ).ConfigureAwait(false);
+          );
         if (response.Status != ObvotoHubResponseStatusEnum.Success)
         {
           _logger.LogInformation(
@@ -241,8 +241,8 @@ public partial class SummaryViewModel : ViewModelBase
           // Detach the handler before calling Close, or the close would re-enter this handler and
           // cancel itself again.
           window.Closing -= OnViewFilesDialogClosing;
-          // The hub call resumes with ConfigureAwait(false), so this part can run off the UI
-          // thread; window operations have to be marshalled back to it.
+          // The hub call resumes on the captured context; window operations are still marshalled
+          // to the UI thread.
           Dispatcher.UIThread.Invoke(window.Close);
         }
       }
