@@ -279,9 +279,9 @@ namespace MiraDex.UI.ViewModels
             var isEmptyAttachmentDirectory = directoryGetFiles.Length == 0;
             var zipAttachmentsResult = Constants.IsWindows
                 ? await _reporterMessageClient.HubServerWindows
-                    .ZipDirectory(attachmentsDirectoryPath, attachmentsZipFilePath).ConfigureAwait(false)
+                    .ZipDirectory(attachmentsDirectoryPath, attachmentsZipFilePath)
                 : await _reporterMessageClient.HubServerMac
-                    .ZipDirectory(attachmentsDirectoryPath, attachmentsZipFilePath).ConfigureAwait(false);
+                    .ZipDirectory(attachmentsDirectoryPath, attachmentsZipFilePath);
 
             // This flag is set even when the zip failed, because the upload step reads it to
             // decide whether to send the attachments zip.
