@@ -135,10 +135,9 @@ public partial class AnalysisResultView : UserControl
         
         for (var i = 0; i < children.Count; i++)
         {
-            // The first occurrence of the exact markup is searched, not the match position, so a
-            // link repeated earlier in the text resolves to that earlier spot and the slice can go
-            // backwards.
-            var linkIndex = suggestion.IndexOf($"[{children[i].Content}]({children[i].Link})");
+            // The exact markup is searched from the end of the previous link, so a repeated link
+            // resolves to its own occurrence.
+            var linkIndex = suggestion.IndexOf($"[{children[i].Content}]({children[i].Link})", startIndex);
 
             if (startIndex != linkIndex)
             {
@@ -198,6 +197,7 @@ public partial class AnalysisResultView : UserControl
                 continue;
             }
             
+            suggestion.Index = PART_SuggestionStackPanel.Children.Count;
             PART_SuggestionStackPanel.Children.Add(AddChildStackPanel(suggestion));
         }
     }
@@ -584,9 +584,8 @@ public partial class AnalysisResultView : UserControl
 
         try
         {
-            // Index is the suggestion's position in the view model list, so this replacement only
-            // lands on the right row when every suggestion produced a row; a skipped suggestion
-            // shifts the rows, and a null Index (-1) throws and is only traced.
+            // Index is the suggestion's row position, set when the rows were built; a null Index
+            // (-1) throws and is only traced.
             PART_SuggestionStackPanel.Children[model.Index ?? -1] = AddChildStackPanel(model);
         }
         catch (Exception ex)
