@@ -11,10 +11,11 @@ namespace MiraDex.UI.Views;
 public partial class CaseSelectionView : UserControl
 {
     /// <summary>
-    /// Keys are added on every KeyDown and removed only when the shortcut fires, so the set can
-    /// still hold keys pressed long before.
+    /// Keys are added on every KeyDown and removed on KeyUp or when the shortcut fires.
     /// </summary>
     private readonly HashSet<Key> _pressedKeys = new();
+
+    private IInputElement? _keyRoot;
 
     public CaseSelectionView()
     {
@@ -28,9 +29,26 @@ public partial class CaseSelectionView : UserControl
             Focus();
             if (this.GetVisualRoot() is IInputElement root)
             {
+                _keyRoot = root;
                 root.KeyDown += OnKeyDown;
+                root.KeyUp += OnKeyUp;
             }
         };
+        DetachedFromVisualTree += (_, _) =>
+        {
+            if (_keyRoot != null)
+            {
+                _keyRoot.KeyDown -= OnKeyDown;
+                _keyRoot.KeyUp -= OnKeyUp;
+                _keyRoot = null;
+            }
+            _pressedKeys.Clear();
+        };
+    }
+
+    private void OnKeyUp(object? sender, KeyEventArgs e)
+    {
+        _pressedKeys.Remove(e.Key);
     }
 
     protected override void OnApplyTemplate(TemplateAppliedEventArgs e)
