@@ -43,6 +43,14 @@ public partial class ToastWindow : Window
         });
     }
 
+    protected override void OnClosed(System.EventArgs e)
+    {
+        _timer.Stop();
+        _timer.Elapsed -= Timer_Elapsed;
+        _timer.Dispose();
+        base.OnClosed(e);
+    }
+
     private void CloseButton_Click(object? sender, RoutedEventArgs e)
     {
         if (_viewModel is null)
