@@ -1060,8 +1060,11 @@ namespace MiraDex.Plugins.Collector.Windows
                                 // throws.
                                 string part = parts[0];
                                 newDevice.Vid = ushort.Parse(part[4..], System.Globalization.NumberStyles.HexNumber);
-                                part = parts[1];
-                                newDevice.Pid = ushort.Parse(part[4..], System.Globalization.NumberStyles.HexNumber);
+                                if (parts.Length > 1)
+                                {
+                                    part = parts[1];
+                                    newDevice.Pid = ushort.Parse(part[4..], System.Globalization.NumberStyles.HexNumber);
+                                }
                                 // Product IDs 0x61 and 0x62 report several interfaces, and only
                                 // their MI_00 interface is kept, so each such unit is listed once.
                                 // Every other product ID is kept for every interface that matches.
