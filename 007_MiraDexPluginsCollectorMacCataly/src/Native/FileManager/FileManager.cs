@@ -10,6 +10,7 @@ namespace MiraDex.Plugins.Collector.MacCatalyst.Native.FileManager;
 /// </summary>
 public class FileManager : IFileManager
 {
+    [ThreadStatic] private static HashSet<string>? _walkedTargets;
     private static bool IsAlias(string path)
     {
         var result = NSUrl.FromFilename(path).TryGetResource(NSUrl.IsAliasFileKey, out var value);
@@ -171,8 +172,22 @@ public class FileManager : IFileManager
 
                     // Recursion reports the child entries under the link's own path, not under the
                     // target's.
-                    var structure = GetDirectoryStructure(directoryAttributes.AbsolutePath, aliasMarker,
-                        currentFileFullPath).ToList();
+                    _walkedTargets ??= new HashSet<string>();
+                    if (!_walkedTargets.Add(directoryAttributes.AbsolutePath))
+                    {
+                        continue;
+                    }
+
+                    List<DirectoryStructureModel> structure;
+                    try
+                    {
+                        structure = GetDirectoryStructure(directoryAttributes.AbsolutePath, aliasMarker,
+                            currentFileFullPath).ToList();
+                    }
+                    finally
+                    {
+                        _walkedTargets.Remove(directoryAttributes.AbsolutePath);
+                    }
 
                     foreach (var item in structure)
                     {
@@ -218,9 +233,10 @@ public class FileManager : IFileManager
         {
             var fileInfo = new FileInfo(aliasUrl!.Path!);
 
-            // For a symbolic link, this gives the stored target text, which may be relative, or
+            // For a symbolic link, this gives the stored target resolved against the link's folder, or
             // the link's full name if none is found.
-            return fileInfo.LinkTarget ?? fileInfo.FullName;
+            var target = fileInfo.LinkTarget;
+            return target == null ? fileInfo.FullName : Path.GetFullPath(target, fileInfo.DirectoryName!);
         }
     }
 
