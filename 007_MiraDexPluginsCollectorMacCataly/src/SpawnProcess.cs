@@ -24,6 +24,8 @@ public class SpawnProcess : ISpawnProcess
         process.StartInfo.RedirectStandardError = true;
 
         process.Start();
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
 
         // On cancellation the shell tree is killed, then every process named after the last path
         // segment of the first word, even ones this call did not start.
@@ -44,7 +46,7 @@ public class SpawnProcess : ISpawnProcess
             }
         });
 
-        // Output is redirected but never read, so a child that fills the pipe buffer can block.
+        // Output and error are drained asynchronously, so a child cannot block on a full pipe buffer.
         return process.WaitForExitAsync(cancellationToken);
     }
 
@@ -59,6 +61,7 @@ public class SpawnProcess : ISpawnProcess
         process.StartInfo.RedirectStandardError = true;
 
         process.Start();
+        process.BeginErrorReadLine();
 
         cancellationToken.Register(() =>
         {
