@@ -36,13 +36,13 @@ internal sealed class WaveLink3LogParser : LogParserBase
         var osVersion = HeaderField("OS VERSION");
         var machineId = HeaderField("MACHINE ID");
         var installType = DetectInstallType(execPath);
-        // Assumes at least one parsed record; an empty log makes Records[0] throw before any
-        // output is written.
-        var startTs = Records[0].Timestamp;
-        var endTs = Records[^1].Timestamp;
+        // With no parsed records the session timestamps stay empty and the session line says so.
+        var hasRecords = Records.Any();
+        var startTs = hasRecords ? Records[0].Timestamp : null;
+        var endTs = hasRecords ? Records[^1].Timestamp : null;
         // Duration is end minus start of the first and last records, so out-of-order records can
         // give a negative span.
-        var sessionDur = ParseTimestamp(endTs) - ParseTimestamp(startTs);
+        var sessionDur = hasRecords ? ParseTimestamp(endTs) - ParseTimestamp(startTs) : default;
 
         // HEADER (always emitted)
         Ln(new string('=', W));
@@ -55,7 +55,7 @@ internal sealed class WaveLink3LogParser : LogParserBase
         Ln($"  Executable:    {execPath}");
         Ln($"  OS:            {osVersion}");
         Ln($"  Machine ID:    {machineId}");
-        Ln($"  Session:       {HhMmSs(startTs)} -> {HhMmSs(endTs)} ({sessionDur})");
+        Ln(hasRecords ? $"  Session:       {HhMmSs(startTs)} -> {HhMmSs(endTs)} ({sessionDur})" : "  Session:       no log records found");
         Ln("");
 
         // System hardware
