@@ -74,7 +74,7 @@ public abstract class S3Bucket : IS3Bucket
         var timeoutPolicy = Policy.TimeoutAsync(_defaultTimeout);
         var context = new Context("Policy Timeout After n Minutes");
 
-        var s3BucketGetUploadUrlResponse = await timeoutPolicy.ExecuteAsync(async _ =>
+        var s3BucketGetUploadUrlResponse = await timeoutPolicy.ExecuteAsync(async (_, ct) =>
         {
             using var client = new HttpClient();
 
@@ -92,7 +92,7 @@ public abstract class S3Bucket : IS3Bucket
             };
             request.Headers.AddAuthenticationHeaders(getUploadUrlRequest);
 
-            using var response = await client.SendAsync(request, cancellationToken);
+            using var response = await client.SendAsync(request, ct);
 
             // A 404 logs whether the payload lacked both email and ticket number, or the timestamp
             // id, to help tell a bad request from a missing resource.
@@ -112,11 +112,11 @@ public abstract class S3Bucket : IS3Bucket
                 return null;
             }
 
-            var json = await response.Content.ReadAsStringAsync(cancellationToken);
+            var json = await response.Content.ReadAsStringAsync(ct);
             var generateUploadUrlResponse = JsonSerializer.Deserialize<S3BucketGetUploadUrlResponse>(json);
 
             return generateUploadUrlResponse;
-        }, context);
+        }, context, cancellationToken);
 
         _logger.LogInformation("Upload URL received from S3 bucket.");
 
@@ -372,7 +372,7 @@ public abstract class S3Bucket : IS3Bucket
         var timeoutPolicy = Policy.TimeoutAsync(_defaultTimeout);
         var context = new Context("Policy Try Every 5 Seconds Up To n Minutes");
 
-        var getAnalysisResultResponse = await timeoutPolicy.ExecuteAsync(async _ =>
+        var getAnalysisResultResponse = await timeoutPolicy.ExecuteAsync(async (_, ct) =>
         {
             using var client = new HttpClient();
 
@@ -388,7 +388,7 @@ public abstract class S3Bucket : IS3Bucket
             };
             request.Headers.AddAuthenticationHeaders(sendWorkedSuggestionsRequest);
 
-            using var response = await client.SendAsync(request, cancellationToken);
+            using var response = await client.SendAsync(request, ct);
 
             if (response.StatusCode == HttpStatusCode.NotFound)
             {
@@ -405,7 +405,7 @@ public abstract class S3Bucket : IS3Bucket
                 throw new HttpRequestException("Send worked suggestions failed.");
             }
 
-            var json = await response.Content.ReadAsStringAsync(cancellationToken);
+            var json = await response.Content.ReadAsStringAsync(ct);
 
             _logger.LogDebug("Response content: {ResponseContent}", json);
 
@@ -416,7 +416,7 @@ public abstract class S3Bucket : IS3Bucket
             };
 
             return sendWorkedSuggestionsResponse;
-        }, context);
+        }, context, cancellationToken);
 
         _logger.LogInformation("Sending worked suggestions to S3 bucket finished.");
 
@@ -434,7 +434,7 @@ public abstract class S3Bucket : IS3Bucket
         var timeoutPolicy = Policy.TimeoutAsync(_defaultTimeout);
         var context = new Context("Policy Timeout After n Minutes");
 
-        var getAnalysisResultResponse = await timeoutPolicy.ExecuteAsync(async _ =>
+        var getAnalysisResultResponse = await timeoutPolicy.ExecuteAsync(async (_, ct) =>
         {
             using var client = new HttpClient();
 
@@ -450,7 +450,7 @@ public abstract class S3Bucket : IS3Bucket
             };
             request.Headers.AddAuthenticationHeaders(getUploadUrlRequest);
 
-            using var response = await client.SendAsync(request, cancellationToken);
+            using var response = await client.SendAsync(request, ct);
 
             if (response.StatusCode != HttpStatusCode.OK)
             {
@@ -459,7 +459,7 @@ public abstract class S3Bucket : IS3Bucket
                 throw new HttpRequestException("Escalate failed.");
             }
 
-            var json = await response.Content.ReadAsStringAsync(cancellationToken);
+            var json = await response.Content.ReadAsStringAsync(ct);
 
             _logger.LogDebug("Response content: {ResponseContent}", json);
 
@@ -469,7 +469,7 @@ public abstract class S3Bucket : IS3Bucket
             };
 
             return escalateResponse;
-        }, context);
+        }, context, cancellationToken);
 
         _logger.LogInformation("Issue escalated to S3 bucket.");
 
