@@ -46,10 +46,10 @@ public class StudioLogUseCase : IStudioLogUseCase
                 continue;
             }
 
-            // Only the file name is kept, so files with the same name in different subfolders land
-            // on the same target path.
-            var fileName = _fileSystem.GetFileName(file);
-            _fileSystem.Copy(file, $"{output}/ObvotoStudio/{fileName}");
+            // The path relative to the studio log folder is kept, so files with the same name in
+            // different subfolders land on different target paths.
+            var relativePath = Path.GetRelativePath(obvotoStudioDirectoryPath, file);
+            _fileSystem.Copy(file, $"{output}/ObvotoStudio/{relativePath}");
         }
 
         _logger.LogInformation("Collect Obvoto Studio Logs end!");
