@@ -75,7 +75,7 @@ public class DownloadInstallerUseCase : IDownloadInstallerUseCase
         _logger.LogDebug("Installer will be saved to: {FilePath}", tempZipPath);
 
         // Ensure output directory exists
-        string? outputDirectory = _fileSystem.GetParentPath(output);
+        string? outputDirectory = _fileSystem.GetParentPath(tempZipPath);
         _fileSystem.EnsureDirectoryCreated(outputDirectory);
 
         return await policyWrap.ExecuteAsync(async (_) =>
@@ -109,7 +109,9 @@ public class DownloadInstallerUseCase : IDownloadInstallerUseCase
 
                 return UpdateApplicationResponse.Success;
             }
-            catch (Exception ex)
+            // A request that got no HTTP status (no connection) is left to the retry policy; an
+            // error status fails at once.
+            catch (Exception ex) when (ex is not HttpRequestException { StatusCode: null })
             {
                 _logger.LogError(ex, "Failed to download installer from URL: {Url}", downloadInstallerUrl);
                 return UpdateApplicationResponse.DownloadInstallerError;
