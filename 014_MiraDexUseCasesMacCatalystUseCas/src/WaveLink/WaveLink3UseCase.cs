@@ -61,9 +61,10 @@ public class WaveLink3UseCase : IWaveLink3UseCase
                 continue;
             }
 
-            // Only the bare file name is kept, so the subfolder structure under the log directory
-            // is flattened into one folder.
-            string fileName = _fileSystem.GetFileName(filePath);
+            // The path relative to the log directory is kept with its separators replaced, so the
+            // subfolder structure is flattened into one folder without files sharing a name.
+            string fileName = Path.GetRelativePath(currentDirectory, filePath)
+                .Replace(Path.DirectorySeparatorChar, '_');
 
             _fileSystem.Copy(filePath, $"{output}/ObvotoWaveLink/{fileName}");
         }
