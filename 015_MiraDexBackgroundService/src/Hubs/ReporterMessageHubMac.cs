@@ -767,7 +767,19 @@ public class ReporterMessageHubMac : Hub<IReporterMessageHubClient>, IReporterMe
 		Progress<ProgressReport> progress = new();
 		progress.ProgressChanged += async (_, report) =>
 		{
-			await Clients.Caller.ReceiveUploadingFilesReport(report).ConfigureAwait(false);
+			try
+			{
+				await Clients.Caller.ReceiveUploadingFilesReport(report).ConfigureAwait(false);
+			}
+			catch (ObjectDisposedException)
+			{
+				// Ignore the exception if the client connection is already disposed
+			}
+			catch (Exception ex)
+			{
+				// Log the exception if the client throws an exception
+				_logger.LogError(ex, ex.Message);
+			}
 		};
 		#endregion
 		
