@@ -95,7 +95,7 @@ public class Program
         }
 
         // Set the URLs
-        _ = builder.WebHost.UseUrls("http://localhost:26324");
+        app.Urls.Add("http://localhost:26324");
 
         // Register the SignalR hubs
         if (Constants.IsWindows)
