@@ -5,6 +5,7 @@ using MiraDex.Upgrader.Common;
 using MiraDex.UseCases.Windows.UseCases.UpdateApplication;
 using MiraDex.UseCases.Windows.UseCases.ProcessManagement;
 using MiraDex.Core.UseCases.UpdateApplication;
+using Polly.Timeout;
 using System.CodeDom.Compiler;
 using System.Diagnostics.CodeAnalysis;
 
@@ -126,12 +127,21 @@ public partial class UpgraderViewModel
         _logger.LogInformation("Starting download of update package from {DownloadUrl}", _args.DownloadUrl);
         StatusText = "Downloading update package...";
 
-        // Any response other than Success counts as a failure.
-        var downloadSuccess = await _downloadInstallerUseCase.Execute(
-            _args.Output,
-            _args.Version,
-            _args.DownloadUrl,
-            cancellationToken) == UpdateApplicationResponse.Success;
+        // Any response other than Success counts as a failure, and so does a download that is
+        // still retried when the use case's timeout ends it.
+        bool downloadSuccess;
+        try
+        {
+            downloadSuccess = await _downloadInstallerUseCase.Execute(
+                _args.Output,
+                _args.Version,
+                _args.DownloadUrl,
+                cancellationToken) == UpdateApplicationResponse.Success;
+        }
+        catch (TimeoutRejectedException)
+        {
+            downloadSuccess = false;
+        }
 
         if (!downloadSuccess)
         {

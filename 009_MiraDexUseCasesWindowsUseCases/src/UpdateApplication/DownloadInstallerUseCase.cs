@@ -72,7 +72,9 @@ namespace MiraDex.UseCases.Windows.UseCases.UpdateApplication
                     _logger.LogInformation("Installer successfully downloaded and saved to {FilePath}", installerPath);
                     return UpdateApplicationResponse.Success;
                 }
-                catch (Exception ex)
+                // A request that got no HTTP status (no connection) is left to the retry policy; an
+                // error status fails at once.
+                catch (Exception ex) when (ex is not HttpRequestException { StatusCode: null })
                 {
                     _logger.LogError(ex, "Failed to download installer from URL: {Url}", downloadInstallerUrl);
                     return UpdateApplicationResponse.DownloadInstallerFailure;
