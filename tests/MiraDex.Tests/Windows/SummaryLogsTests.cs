@@ -108,9 +108,12 @@ public class SummaryLogsTests
     [Theory]
     [InlineData("Studio")]
     [InlineData("WaveLink3")]
-    public async Task LogWithoutTimestampedLines_Throws(string product)
+    public async Task LogWithoutTimestampedLines_SaysSoInTheSessionLine(string product)
     {
-        await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => Summarize(product, Header));
+        var summary = await Summarize(product, Header);
+
+        Assert.Contains("Machine ID:    m-42", summary);
+        Assert.Contains("Session:       no log records found", summary);
     }
 
     [Fact]
