@@ -51,9 +51,9 @@ public class ObsLinkApplicationSupportUseCase : IObsLinkApplicationSupportUseCas
                 continue;
             }
 
-            // Subfolder structure is dropped; same-named files in different subfolders end up on
-            // one target path.
-            var fileName = _fileSystem.GetFileName(file);
+            // The path relative to the OBS Link folder is kept, so files with the same name in
+            // different subfolders land on different target paths.
+            var fileName = Path.GetRelativePath(obsLinkApplicationSupportPath, file);
             _fileSystem.Copy(file, $"{output}/{ObsLinkApplicationSupportDirectoryName}/{fileName}");
         }
 

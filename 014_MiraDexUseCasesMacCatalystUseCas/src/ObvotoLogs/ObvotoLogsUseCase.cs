@@ -60,9 +60,9 @@ public class ObvotoLogsUseCase : IObvotoLogsUseCase
                         continue;
                     }
 
-                    var file = _fileSystem.GetFileName(subDirectoryFile);
-                    // Files from nested subfolders are flattened into one folder per log folder,
-                    // so equal names overwrite each other.
+                    // The path relative to the log folder is kept, so files with the same name in
+                    // different subfolders land on different target paths.
+                    var file = Path.GetRelativePath(subDirectoryPath, subDirectoryFile);
                     _fileSystem.Copy(subDirectoryFile, $"{output}{Constants.PathSeparator}{splitPath[length - 1]}{Constants.PathSeparator}{file}");
                 }
             }

@@ -57,10 +57,10 @@ public class MacCollectorTests(MacHome home)
 
     // Folder collectors: "copied" paths must land in the output, "skipped" ones must not.
     [Theory]
-    [InlineData(CollectStateEnum.ObvotoLogs, "ObvotoCameraHub/a.log|VoiceSync/v.log", "Other|Obvoto|ObvotoCameraHub/old")]
-    [InlineData(CollectStateEnum.StudioLogs, "ObvotoStudio/s.log", "ObvotoStudio/day")]
-    [InlineData(CollectStateEnum.WaveLink3, "ObvotoWaveLink/w.log", "ObvotoWaveLink/x")]
-    [InlineData(CollectStateEnum.ObsLinkApplicationSupport, "OBS Link/o.txt", "OBS Link/sub")]
+    [InlineData(CollectStateEnum.ObvotoLogs, "ObvotoCameraHub/old/a.log|VoiceSync/v.log", "Other|Obvoto|ObvotoCameraHub/a.log")]
+    [InlineData(CollectStateEnum.StudioLogs, "ObvotoStudio/day/s.log", "ObvotoStudio/s.log")]
+    [InlineData(CollectStateEnum.WaveLink3, "ObvotoWaveLink/x_w.log", "ObvotoWaveLink/x|ObvotoWaveLink/w.log")]
+    [InlineData(CollectStateEnum.ObsLinkApplicationSupport, "OBS Link/sub/o.txt", "OBS Link/o.txt")]
     [InlineData(CollectStateEnum.StreamDeckPluginLogs, "StreamDeckPlugins/com.obvoto.x.sdPlugin/logs/p.log", "StreamDeckPlugins/com.obvoto.x.sdPlugin/q.txt")]
     public async Task FolderCollectors_CopyTheirLogs(CollectStateEnum state, string copied, string skipped)
     {
@@ -154,7 +154,7 @@ public class MacCollectorTests(MacHome home)
         {
             var entries = zip.Entries.Select(x => x.FullName).ToList();
             Assert.Contains("com.obvoto.CameraHub.plist", entries);
-            Assert.Contains("ObvotoCameraHub/a.log", entries);
+            Assert.Contains("ObvotoCameraHub/old/a.log", entries);
         }
 
         Assert.Equal([1, 2, 3, 4], reports.Select(x => x.Current).Order());

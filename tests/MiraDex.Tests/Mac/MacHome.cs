@@ -43,7 +43,7 @@ public sealed class MacHome : IDisposable
         Write("Library/Logs/VoiceSync/v.log", "v");
         Write("Library/Logs/Other/o.log", "o");
         Write("Library/Containers/com.obvoto.studio/Data/Library/Logs/Obvoto Studio/day/s.log", "s");
-        Write("Library/Logs/WaveLinkMacOS/x/w.log", "w");
+        Write("Library/Logs/WaveLinkMacOS/x/w.log", "x_w");
         Write($"{AppSupport}Obvoto/OBS Link/sub/o.txt", "o");
         Write($"{AppSupport}com.obvoto.StreamDeck/Plugins/com.obvoto.x.sdPlugin/logs/p.log", "p");
         Write($"{AppSupport}com.obvoto.StreamDeck/Plugins/com.obvoto.x.sdPlugin/q.txt", "q");
