@@ -431,7 +431,19 @@ public class ReporterMessageHubWindows(
             Progress<ProgressReport<CollectStateEnum>> progress = new Progress<ProgressReport<CollectStateEnum>>();
             progress.ProgressChanged += async (_, report) =>
             {
-                await Clients.Caller.ReceiveCollectFilesReport(report).ConfigureAwait(false);
+                try
+                {
+                    await Clients.Caller.ReceiveCollectFilesReport(report).ConfigureAwait(false);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Ignore the exception if the client connection is already disposed
+                }
+                catch (Exception ex)
+                {
+                    // Log the exception if the client throws an exception
+                    logger.LogError(ex, ex.Message);
+                }
             };
             
             return await ObvotoHubConnection
@@ -488,7 +500,19 @@ public class ReporterMessageHubWindows(
             Progress<ProgressReport> progress = new Progress<ProgressReport>();
             progress.ProgressChanged += async (_, report) =>
             {
-                await Clients.Caller.ReceiveUploadingFilesReport(report).ConfigureAwait(false);
+                try
+                {
+                    await Clients.Caller.ReceiveUploadingFilesReport(report).ConfigureAwait(false);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Ignore the exception if the client connection is already disposed
+                }
+                catch (Exception ex)
+                {
+                    // Log the exception if the client throws an exception
+                    logger.LogError(ex, ex.Message);
+                }
             };
             
             return await ObvotoHubConnection
