@@ -10,11 +10,8 @@ public class ObvotoChipButton : Avalonia.Controls.Button
 {
     #region Properties
 
-    /// <summary>
-    /// Registered with ObvotoButton as the owner type, not ObvotoChipButton.
-    /// </summary>
     public static readonly StyledProperty<ObvotoButtonSizeEnum> SizeProperty =
-        AvaloniaProperty.Register<ObvotoButton, ObvotoButtonSizeEnum>(nameof(ObvotoChipButton.Size), ObvotoButtonSizeEnum.M);
+        AvaloniaProperty.Register<ObvotoChipButton, ObvotoButtonSizeEnum>(nameof(ObvotoChipButton.Size), ObvotoButtonSizeEnum.M);
 
     public ObvotoButtonSizeEnum Size
     {
@@ -26,7 +23,7 @@ public class ObvotoChipButton : Avalonia.Controls.Button
     /// IsSelected is set by the caller; clicking does not toggle it here.
     /// </summary>
     public static readonly StyledProperty<bool> IsSelectedProperty =
-        AvaloniaProperty.Register<ObvotoButton, bool>(nameof(ObvotoChipButton.IsSelected), false);
+        AvaloniaProperty.Register<ObvotoChipButton, bool>(nameof(ObvotoChipButton.IsSelected), false);
 
     public bool IsSelected
     {

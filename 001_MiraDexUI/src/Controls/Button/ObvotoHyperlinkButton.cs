@@ -48,11 +48,7 @@ namespace MiraDex.UI.Controls.Button
             set => SetValue(VariantProperty, value);
         }
 
-        /// <summary>
-        /// Registered with ObvotoTextBlock as owner, unlike the other properties here, so it is
-        /// looked up under that type's name.
-        /// </summary>
-        public static readonly StyledProperty<ObvotoTextBlockWeightEnum> WeightProperty = AvaloniaProperty.Register<ObvotoTextBlock, ObvotoTextBlockWeightEnum>(nameof(Weight), ObvotoTextBlockWeightEnum.Regular);
+        public static readonly StyledProperty<ObvotoTextBlockWeightEnum> WeightProperty = AvaloniaProperty.Register<ObvotoHyperlinkButton, ObvotoTextBlockWeightEnum>(nameof(Weight), ObvotoTextBlockWeightEnum.Regular);
 
         public ObvotoTextBlockWeightEnum Weight
         {

@@ -42,7 +42,7 @@ public class ObvotoParallelProgress : TemplatedControl
     }
     
     public static readonly StyledProperty<int> MaxRowProperty = 
-        AvaloniaProperty.Register<ObvotoDropZone, int>(nameof(MaxRow), 4);
+        AvaloniaProperty.Register<ObvotoParallelProgress, int>(nameof(MaxRow), 4);
 
     public int MaxRow
     {
