@@ -112,6 +112,31 @@ public class MacCollectorTests(MacHome home)
     }
 
     [Fact]
+    public async Task GameCaptureHdLibraryPermissions_FollowsARelativeLinkAndStopsAtALinkCycle()
+    {
+        var library = Path.Combine(home.Home, GameLibrary);
+        var loopA = Directory.CreateDirectory(Path.Combine(home.Home, "LoopA")).FullName;
+        var loopB = Directory.CreateDirectory(Path.Combine(home.Home, "LoopB")).FullName;
+        File.CreateSymbolicLink(Path.Combine(library, "Loop"), "../../LoopA");
+        File.CreateSymbolicLink(Path.Combine(loopA, "toB"), loopB);
+        File.CreateSymbolicLink(Path.Combine(loopB, "toA"), loopA);
+        try
+        {
+            var lines = File.ReadAllLines(Path.Combine(await CollectOne(CollectStateEnum.GameCaptureHdLibraryPermissions), "GameCaptureLibraryPermissions.txt"));
+            // The relative link is walked from its own folder, and each linked folder once.
+            Assert.Single(lines, x => x.EndsWith(Path.Combine(library, "Loop") + " (alias)"));
+            Assert.Single(lines, x => x.EndsWith(Path.Combine(loopA, "toB") + " (alias)"));
+            Assert.Single(lines, x => x.EndsWith(Path.Combine(loopB, "toA") + " (alias)"));
+        }
+        finally
+        {
+            File.Delete(Path.Combine(library, "Loop"));
+            Directory.Delete(loopA, true);
+            Directory.Delete(loopB, true);
+        }
+    }
+
+    [Fact]
     public async Task LaunchItems_AppendsEachPlistUnderItsPath()
     {
         var output = await CollectOne(CollectStateEnum.LaunchItems);

@@ -155,14 +155,14 @@ public class FlowTests(ServiceFixture service)
             return path;
         }
 
-        var files = new[] { File("a.log", 10), File("same-as-a.txt", 10), File("tool.exe", 10), File("big.txt", 10 * 1024 * 1024 + 1, 2) }
+        var files = new[] { File("a.log", 10), Directory.CreateDirectory(Path.Combine(folder, "sub")).FullName, File("same-as-a.txt", 10), File("tool.exe", 10), File("big.txt", 10 * 1024 * 1024 + 1, 2) }
             .Concat(Enumerable.Range(3, 10).Select(i => File($"n{i}.png", 10, (byte)i))).ToList();
         var data = new DataObject();
         data.Set(DataFormats.Files, files.Select(StoragePath.Of).ToList());
         var dropZone = view.FindControl<ObvotoDropZone>("AttachmentDropZone")!;
         dropZone.RaiseEvent(new DragEventArgs(DragDrop.DropEvent, data, dropZone, default, KeyModifiers.None));
 
-        // The duplicate, the type, the size and the eleventh file are refused; the form gets the rest.
+        // The folder, the duplicate, the type, the size and the eleventh file are refused; the form gets the rest.
         Assert.Equal(["a.log", .. Enumerable.Range(3, 9).Select(i => $"n{i}.png")], dropZone.Items.Select(x => x.FileName));
         Assert.True(dropZone.IsError);
         Assert.Equal(dropZone.Items.Select(x => x.FilePath), viewModel.TicketDescription.Attachments.Select(x => x.FilePath));

@@ -63,6 +63,21 @@ public class ScreenPartsTests
     }
 
     [AvaloniaFact]
+    public void AnalysisResult_builds_a_row_for_each_suggestion_with_text_and_splits_a_repeated_link_in_order()
+    {
+        var viewModel = Get<AnalysisResultViewModel>();
+        viewModel.Suggestions = [new() { Suggestion = "" }, new() { Suggestion = "See [Guide](https://guide.test/a), then [Guide](https://guide.test/a) again" }];
+        var view = Open(viewModel);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Single(Part<StackPanel>(view, "PART_SuggestionStackPanel").Children);
+        var suggestion = viewModel.Suggestions[1];
+        Assert.Equal(["See ", "Guide", ", then ", "Guide", " again"], suggestion.ContentSuggestions.Select(x => x.Content));
+        // The chips replace the row at Index, so it is the row's position, not the list's.
+        Assert.Equal(0, suggestion.Index);
+    }
+
+    [AvaloniaFact]
     public async Task TicketDescription_text_areas_resize_by_their_thumb_and_the_drop_zone_title_names_a_refused_file()
     {
         var viewModel = Get<TicketDescriptionViewModel>();
