@@ -22,29 +22,29 @@ public class ProgramDataObvotoUseCase : IProgramDataObvotoUseCase
         _fileSystem = fileSystem;
     }
 
-    public Task<ProgramDataResponse> Collect(string output, CancellationToken cancellationToken = default(CancellationToken))
+    public Task<ProgramDataResponse> Collect(string output, CancellationToken cancellationToken = default)
     {
         _logger.LogInformation("Collect Obvoto Program Data...");
         cancellationToken.ThrowIfCancellationRequested();
         string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-        string text = _fileSystem.PathCombine(folderPath, "Obvoto");
+        string inputPath = _fileSystem.PathCombine(folderPath, ObvotoAppDirectoryPath);
         // A missing source folder is reported as DirectoryNotFound, not as an error.
-        if (!_directorySystem.Exists(text))
+        if (!_directorySystem.Exists(inputPath))
         {
-            _logger.LogWarning("{Path} not found", text);
+            _logger.LogWarning("{Path} not found", inputPath);
             return Task.FromResult(ProgramDataResponse.DirectoryNotFound);
         }
         // The copy goes to output/ProgramData/Obvoto, mirroring the source folder layout.
-        string text2 = _fileSystem.PathCombine(output, "ProgramData", "Obvoto");
-        _directorySystem.Copy(text, text2);
+        string outputPath = _fileSystem.PathCombine(output, "ProgramData", ObvotoAppDirectoryPath);
+        _directorySystem.Copy(inputPath, outputPath);
         // The copy is treated as successful when the target folder exists afterwards; the files
         // inside are not checked.
-        if (_directorySystem.Exists(text2))
+        if (_directorySystem.Exists(outputPath))
         {
             _logger.LogInformation("Collect Obvoto Program Data end!");
             return Task.FromResult(ProgramDataResponse.Success);
         }
-        _logger.LogWarning("{Path} not found", text2);
+        _logger.LogWarning("{Path} not found", outputPath);
         return Task.FromResult(ProgramDataResponse.DirectoryNotFound);
     }
 }
