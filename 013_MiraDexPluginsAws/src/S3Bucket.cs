@@ -372,7 +372,7 @@ public abstract class S3Bucket : IS3Bucket
         var timeoutPolicy = Policy.TimeoutAsync(_defaultTimeout);
         var context = new Context("Policy Try Every 5 Seconds Up To n Minutes");
 
-        var getAnalysisResultResponse = await timeoutPolicy.ExecuteAsync(async (_, ct) =>
+        var s3BucketSendWorkedSuggestionsResponse = await timeoutPolicy.ExecuteAsync(async (_, ct) =>
         {
             using var client = new HttpClient();
 
@@ -420,7 +420,7 @@ public abstract class S3Bucket : IS3Bucket
 
         _logger.LogInformation("Sending worked suggestions to S3 bucket finished.");
 
-        return getAnalysisResultResponse;
+        return s3BucketSendWorkedSuggestionsResponse;
     }
 
     public virtual async Task<S3BucketEscalateResponse> Escalate(S3BucketGetUploadUrlRequest getUploadUrlRequest, CancellationToken cancellationToken = new())
@@ -434,7 +434,7 @@ public abstract class S3Bucket : IS3Bucket
         var timeoutPolicy = Policy.TimeoutAsync(_defaultTimeout);
         var context = new Context("Policy Timeout After n Minutes");
 
-        var getAnalysisResultResponse = await timeoutPolicy.ExecuteAsync(async (_, ct) =>
+        var s3BucketEscalateResponse = await timeoutPolicy.ExecuteAsync(async (_, ct) =>
         {
             using var client = new HttpClient();
 
@@ -473,6 +473,6 @@ public abstract class S3Bucket : IS3Bucket
 
         _logger.LogInformation("Issue escalated to S3 bucket.");
 
-        return getAnalysisResultResponse;
+        return s3BucketEscalateResponse;
     }
 }

@@ -70,21 +70,21 @@ namespace MiraDex.Core.WebSocket
 
                 // The task receives a linked token, so cancelling the connection's source also
                 // cancels the task.
-                var cancelledTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationTokenSource.Token);
+                var linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationTokenSource.Token);
 
                 // Execute Check Cancel task
                 var cancelTask = Task.Delay(Timeout.Infinite, cancellationTokenSource.Token);
 
                 // The task starts here; the delay task above only completes when the connection's
                 // source is cancelled.
-                var getAnalysisResultTask = executionTask(cancelledTokenSource.Token);
+                var runningTask = executionTask(linkedTokenSource.Token);
 
                 // If cancellation wins the race, the task is still awaited below, so a task that
                 // ignores its token delays the Cancelled response until it finishes.
-                if (await Task.WhenAny(getAnalysisResultTask, cancelTask) == getAnalysisResultTask)
+                if (await Task.WhenAny(runningTask, cancelTask) == runningTask)
                 {
                     // Task completed normally
-                    var result = await getAnalysisResultTask;
+                    var result = await runningTask;
 
                     return new ObvotoHubResponse<T>
                     {
@@ -94,7 +94,7 @@ namespace MiraDex.Core.WebSocket
                 }
 
                 // Cancellation signal received, handle cancellation
-                await getAnalysisResultTask; // Wait for the task to complete
+                await runningTask; // Wait for the task to complete
 
                 return new ObvotoHubResponse<T>
                 {
