@@ -106,9 +106,7 @@ public class FileSystem : IFileSystem
 
         var directory = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 
-        string input = path;
-
-        return Path.Combine(directory, input.Substring(2, input.Length - 2));
+        return Path.Combine(directory, path.Substring(2, path.Length - 2));
     }
 
     /// <summary>

@@ -40,9 +40,9 @@ public class SpawnProcess : ISpawnProcess
                 return;
             }
 
-            foreach (var processes in Process.GetProcessesByName(command))
+            foreach (var matchingProcess in Process.GetProcessesByName(command))
             {
-                processes.Kill(true);
+                matchingProcess.Kill(true);
             }
         });
 
@@ -76,9 +76,9 @@ public class SpawnProcess : ISpawnProcess
                 return;
             }
 
-            foreach (var processes in Process.GetProcessesByName(command))
+            foreach (var matchingProcess in Process.GetProcessesByName(command))
             {
-                processes.Kill(true);
+                matchingProcess.Kill(true);
             }
         });
 

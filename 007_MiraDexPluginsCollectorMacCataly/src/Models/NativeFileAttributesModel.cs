@@ -128,27 +128,26 @@ public record NativeFileAttributesModel
 
         // The value is the decimal form of the mode, for example 493 for octal 755.
         int permissions = FilePosixPermissions;
-        // Despite its name, this holds the group bits after %8, and groupDigit holds the owner
-        // bits. For 493, 493/8 = 61, and 61%8 = 5 gives r-x.
-        int ownerDigit = permissions / 8;
+        // This holds the group bits after %8. For 493, 493/8 = 61, and 61%8 = 5 gives r-x.
+        int groupDigit = permissions / 8;
         // For 493, 61/8 = 7, and 7%8 = 7 gives rwx for the owner. Bits above 0777, such as setuid,
         // are dropped by the %8 checks.
-        int groupDigit = ownerDigit / 8;
+        int ownerDigit = groupDigit / 8;
 
         // Indicating whether it is a directory
         result.Append(IsDirectory ? 'd' : '-');
 
         // Owner read, write, execute permission
-        char ownerRead = (groupDigit % 8 & 4) == 4 ? 'r' : '-';
+        char ownerRead = (ownerDigit % 8 & 4) == 4 ? 'r' : '-';
         // Each digit is tested bit by bit: 4 is read, 2 is write and 1 is execute.
-        char ownerWrite = (groupDigit % 8 & 2) == 2 ? 'w' : '-';
-        char ownerExecute = (groupDigit % 8 & 1) == 1 ? 'x' : '-';
+        char ownerWrite = (ownerDigit % 8 & 2) == 2 ? 'w' : '-';
+        char ownerExecute = (ownerDigit % 8 & 1) == 1 ? 'x' : '-';
         result.Append(ownerRead).Append(ownerWrite).Append(ownerExecute);
 
         // The read, write, and execute permission of the group the file belongs to
-        char groupRead = (ownerDigit % 8 & 4) == 4 ? 'r' : '-';
-        char groupWrite = (ownerDigit % 8 & 2) == 2 ? 'w' : '-';
-        char groupExecute = (ownerDigit % 8 & 1) == 1 ? 'x' : '-';
+        char groupRead = (groupDigit % 8 & 4) == 4 ? 'r' : '-';
+        char groupWrite = (groupDigit % 8 & 2) == 2 ? 'w' : '-';
+        char groupExecute = (groupDigit % 8 & 1) == 1 ? 'x' : '-';
         result.Append(groupRead).Append(groupWrite).Append(groupExecute);
 
         // Read, write, and execute permissions for other people

@@ -13,7 +13,7 @@ public class FileManager : IFileManager
     [ThreadStatic] private static HashSet<string>? _walkedTargets;
     private static bool IsAlias(string path)
     {
-        var result = NSUrl.FromFilename(path).TryGetResource(NSUrl.IsAliasFileKey, out var value);
+        NSUrl.FromFilename(path).TryGetResource(NSUrl.IsAliasFileKey, out var value);
 
         // The resource value prints as "1" when the flag is set; anything else, including a failed
         // lookup, counts as not an alias.
@@ -75,16 +75,16 @@ public class FileManager : IFileManager
             throw new ArgumentNullException("path");
         }
 
-        var nSString = NSString.CreateNative(path);
+        var nativePath = NSString.CreateNative(path);
 
         var value =
             MonoMac.ObjCRuntime.Runtime.GetNSObject<NSDictionary>(
                 MonoMac.ObjCRuntime.Messaging.IntPtr_objc_msgSend_IntPtr_bool(
                     NSFileManager.DefaultManager.Handle, MonoMac.ObjCRuntime.Selector.GetHandle("fileAttributesAtPath:traverseLink:"),
-                    nSString, traverseLink));
+                    nativePath, traverseLink));
 
         // The native string is released once the call returns, since the result does not need it.
-        NSString.ReleaseNative(nSString);
+        NSString.ReleaseNative(nativePath);
 
         return value!;
     }
@@ -132,31 +132,31 @@ public class FileManager : IFileManager
                 : parentPath + "/" + fileName;
 
             var newFileLinkPath = string.IsNullOrEmpty(parentPath) ? string.Empty : fileFullPath;
-            var directoryAttributes = GetAttributes(fileFullPath);
+            var entryAttributes = GetAttributes(fileFullPath);
 
             // Plain entries are returned as they are, and so are links whose target could not be
             // resolved.
-            if (directoryAttributes is { IsSymbolicLink: false, IsAlias: false } ||
-                string.IsNullOrEmpty(directoryAttributes.AbsolutePath))
+            if (entryAttributes is { IsSymbolicLink: false, IsAlias: false } ||
+                string.IsNullOrEmpty(entryAttributes.AbsolutePath))
             {
                 yield return new DirectoryStructureModel
                 {
                     AbsolutePath = currentFileFullPath,
-                    IsAlias = directoryAttributes.IsAlias,
-                    IsSymbolicLink = directoryAttributes.IsSymbolicLink,
+                    IsAlias = entryAttributes.IsAlias,
+                    IsSymbolicLink = entryAttributes.IsSymbolicLink,
                     LinkTarget = newFileLinkPath
                 };
             }
-            else if (directoryPath != directoryAttributes.AbsolutePath &&
-                     !directoryPath.StartsWith(directoryAttributes.AbsolutePath))
+            else if (directoryPath != entryAttributes.AbsolutePath &&
+                     !directoryPath.StartsWith(entryAttributes.AbsolutePath))
             {
-                if (!directoryAttributes.IsDirectory)
+                if (!entryAttributes.IsDirectory)
                 {
                     yield return new DirectoryStructureModel
                     {
                         AbsolutePath = aliasMarker + currentFileFullPath,
-                        IsAlias = directoryAttributes.IsAlias,
-                        IsSymbolicLink = directoryAttributes.IsSymbolicLink,
+                        IsAlias = entryAttributes.IsAlias,
+                        IsSymbolicLink = entryAttributes.IsSymbolicLink,
                         LinkTarget = newFileLinkPath
                     };
                 }
@@ -165,15 +165,15 @@ public class FileManager : IFileManager
                     yield return new DirectoryStructureModel
                     {
                         AbsolutePath = aliasMarker + currentFileFullPath,
-                        IsAlias = directoryAttributes.IsAlias,
-                        IsSymbolicLink = directoryAttributes.IsSymbolicLink,
+                        IsAlias = entryAttributes.IsAlias,
+                        IsSymbolicLink = entryAttributes.IsSymbolicLink,
                         LinkTarget = newFileLinkPath
                     };
 
                     // Recursion reports the child entries under the link's own path, not under the
                     // target's.
                     _walkedTargets ??= new HashSet<string>();
-                    if (!_walkedTargets.Add(directoryAttributes.AbsolutePath))
+                    if (!_walkedTargets.Add(entryAttributes.AbsolutePath))
                     {
                         continue;
                     }
@@ -181,12 +181,12 @@ public class FileManager : IFileManager
                     List<DirectoryStructureModel> structure;
                     try
                     {
-                        structure = GetDirectoryStructure(directoryAttributes.AbsolutePath, aliasMarker,
+                        structure = GetDirectoryStructure(entryAttributes.AbsolutePath, aliasMarker,
                             currentFileFullPath).ToList();
                     }
                     finally
                     {
-                        _walkedTargets.Remove(directoryAttributes.AbsolutePath);
+                        _walkedTargets.Remove(entryAttributes.AbsolutePath);
                     }
 
                     foreach (var item in structure)
@@ -202,7 +202,7 @@ public class FileManager : IFileManager
     {
         var url = NSUrl.FromFilename(path);
 
-        var aliasUrl = NSUrl.FromFilename(path);
+        var symbolicLinkUrl = NSUrl.FromFilename(path);
 
         var isAlias = false;
 
@@ -222,7 +222,7 @@ public class FileManager : IFileManager
         {
             // An alias is resolved from its bookmark without UI. If resolution fails, the result
             // is an empty string.
-            var bookmarkData = NSUrl.GetBookmarkData(url!, out NSError? error1);
+            var bookmarkData = NSUrl.GetBookmarkData(url!, out NSError? _);
 
             var resolvedBookmark = NSUrl.FromBookmarkData(bookmarkData,
                 NSUrlBookmarkResolutionOptions.WithoutUI, url, out var _, out _);
@@ -231,7 +231,7 @@ public class FileManager : IFileManager
         }
         else
         {
-            var fileInfo = new FileInfo(aliasUrl!.Path!);
+            var fileInfo = new FileInfo(symbolicLinkUrl!.Path!);
 
             // For a symbolic link, this gives the stored target resolved against the link's folder, or
             // the link's full name if none is found.
@@ -242,7 +242,7 @@ public class FileManager : IFileManager
 
     private static bool IsSymbolicLink(string path)
     {
-        var result = NSUrl.FromFilename(path).TryGetResource(NSUrl.IsSymbolicLinkKey, out var value);
+        NSUrl.FromFilename(path).TryGetResource(NSUrl.IsSymbolicLinkKey, out var value);
 
         return value?.ToString() == "1";
     }
