@@ -50,9 +50,9 @@ namespace MiraDex.UI.Desktop
                     options.Dsn = "https://public-key-placeholder@sentry.example/0";
                     options.Debug = Constants.IsDebug;
                     // Set TracesSampleRate to 1.0 to capture 100% of transactions for performance monitoring.
-                    options.TracesSampleRate = 1.0;
-                    options.ProfilesSampleRate = 1.0;
-                    options.Environment = "development";
+                    options.TracesSampleRate = LoggerConstants.TracesSampleRate;
+                    options.ProfilesSampleRate = LoggerConstants.ProfilesSampleRate;
+                    options.Environment = LoggerConstants.DevelopmentEnvironment;
                     options.Release = "MiraDex@" + ApplicationVersion;
                     options.AutoSessionTracking = true;
                     options.IsGlobalModeEnabled = true;

@@ -21,15 +21,15 @@ public class ConsoleLogger<TCategoryName> : IConsoleLogger<TCategoryName>
 
         // Uses the same layout as the rolling file, so console and file lines can be compared
         // directly. Times are UTC, and exceptions are appended in full only when one is present.
-        var fileTarget = new ColoredConsoleTarget
+        var consoleTarget = new ColoredConsoleTarget
         {
-            Layout = "${longdate:universalTime=true} [${threadid}] ${level:uppercase=true} ${logger} - ${message}${onexception: | ${exception:format=@}}"
+            Layout = LoggerConstants.Layout
         };
 
         // Debug builds show Trace and above. Other builds start at Info, so Debug and Trace calls
         // print nothing.
         var logLevel = Constants.IsDebug ? LogLevel.Trace : LogLevel.Info;
-        config.AddRule(logLevel, LogLevel.Fatal, fileTarget);
+        config.AddRule(logLevel, LogLevel.Fatal, consoleTarget);
 
         var logFactory = new NLog.LogFactory
         {

@@ -22,7 +22,7 @@ public class ReporterSentryLogger<TCategoryName> : IReporterSentryLogger<TCatego
     public ReporterSentryLogger()
     {
         // The folder depends on the platform, but the file name is the same on both.
-        var logFileName = Path.Combine(OperatingSystem.IsWindows() ? LoggerConstants.WindowsDirectory : LoggerConstants.MacDirectory, "MiraDex.log");
+        var logFileName = Path.Combine(OperatingSystem.IsWindows() ? LoggerConstants.WindowsDirectory : LoggerConstants.MacDirectory, LoggerConstants.FileName1);
         var config = new LoggingConfiguration();
 
         // Rolls over at 5,242,880 bytes (5 × 1024 × 1024 = 5 MiB). At most two archives are kept,
@@ -31,10 +31,10 @@ public class ReporterSentryLogger<TCategoryName> : IReporterSentryLogger<TCatego
         var fileTarget = new FileTarget
         {
             FileName = logFileName,
-            MaxArchiveFiles = 2,
+            MaxArchiveFiles = LoggerConstants.MaxArchiveFiles,
             ArchiveNumbering = ArchiveNumberingMode.Rolling,
-            ArchiveAboveSize = 5242880,
-            Layout = "${longdate:universalTime=true} [${threadid}] ${level:uppercase=true} ${logger} - ${message}${onexception: | ${exception:format=@}}",
+            ArchiveAboveSize = LoggerConstants.FileSizeLimitBytes,
+            Layout = LoggerConstants.Layout,
             ConcurrentWrites = true
         };
 
@@ -50,7 +50,7 @@ public class ReporterSentryLogger<TCategoryName> : IReporterSentryLogger<TCatego
             options.Layout = "${message}";
             // Breadcrumbs use the full file layout, so the trail before an error reads like the
             // log file.
-            options.BreadcrumbLayout = "${longdate:universalTime=true} [${threadid}] ${level:uppercase=true} ${logger} - ${message}${onexception: | ${exception:format=@}}";
+            options.BreadcrumbLayout = LoggerConstants.Layout;
             options.MinimumBreadcrumbLevel = LogLevel.Trace;
             // Only Error and Fatal create Sentry events. Lower levels only add breadcrumbs to the
             // next event.
@@ -59,7 +59,7 @@ public class ReporterSentryLogger<TCategoryName> : IReporterSentryLogger<TCatego
             options.AddTag("logger", "${logger}");
             options.Release = LoggerConstants.ApplicationName + "@" + LoggerConstants.ApplicationVersion;
             // Keeps development noise apart from production reports.
-            options.Environment = Constants.IsDebug ? "development" : "production";
+            options.Environment = Constants.IsDebug ? LoggerConstants.DevelopmentEnvironment : LoggerConstants.ProductionEnvironment;
 
             // User can be null here, so the id is set only when an object exists.
             // SetupSendAttachments sets it again on the scope.

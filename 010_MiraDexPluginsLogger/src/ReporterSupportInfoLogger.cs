@@ -19,7 +19,7 @@ public class ReporterSupportInfoLogger : IReporterSupportInfoLogger
         {
             // The path is set before the delete. If the delete fails, later appends still go to
             // the existing file.
-            _logPath = Path.Combine(filePath, "Reporter.log");
+            _logPath = Path.Combine(filePath, MiraDex.Core.Constants.ReporterLogFileName);
 
             if (!File.Exists(_logPath))
             {
@@ -41,9 +41,9 @@ public class ReporterSupportInfoLogger : IReporterSupportInfoLogger
         if (string.IsNullOrEmpty(_logPath))
             return;
 
-        var datetime = DateTime.Now;
+        var now = DateTime.Now;
         // Uses local time of day with no date. For example, 9:05:03 and 7 ms gives 09:05:03.007.
-        var message = $"ELGREP (Thread: {Environment.CurrentManagedThreadId}> {datetime.Hour:00}:{datetime.Minute:00}:{datetime.Second:00}.{datetime.Millisecond:000} {value}";
+        var message = $"ELGREP (Thread: {Environment.CurrentManagedThreadId}> {now.Hour:00}:{now.Minute:00}:{now.Second:00}.{now.Millisecond:000} {value}";
 
         try
         {
