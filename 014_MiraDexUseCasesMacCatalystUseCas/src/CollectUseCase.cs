@@ -285,11 +285,11 @@ public class CollectUseCase : ICollectUseCase
     /// collector's exceptions directly.
     /// </summary>
     private Task GetTaskFromKey(
-        CollectStateEnum enumEnum,
+        CollectStateEnum state,
         string outputPath,
         CancellationToken cancellationToken = default)
     {
-        switch (enumEnum)
+        switch (state)
         {
             case CollectStateEnum.AppleSystemProfiler:
                 return _appleSystemProfilerUseCase.Collect(outputPath, cancellationToken);
@@ -368,7 +368,7 @@ public class CollectUseCase : ICollectUseCase
             // An unmapped state is logged and treated as finished, so it still counts toward
             // progress instead of failing the whole collection.
             default:
-                _logger.LogWarning("Unknown use case for key: @Key", enumEnum);
+                _logger.LogWarning("Unknown use case for key: @Key", state);
                 return Task.CompletedTask;
         }
     }

@@ -44,13 +44,13 @@ public class CreateTempDirectoryUseCase : ICreateTempDirectoryUseCase
 
         // The timestamp has minute resolution; e.g. 14:05 local time on a day in 2024 gives a
         // value like "2405xx1405".
-        var timestamp = _timeProvider.GetLocalNow().ToString("yyMMddHHmm");
+        var timestamp = _timeProvider.GetLocalNow().ToString(Constants.TimestampDirectoryFormat);
         var baseDirectoryPath = _fileSystem.PathCombine(baseTempDirectoryPath, timestamp);
-        var supportInfoDirectoryPath = _fileSystem.PathCombine(baseDirectoryPath, "SupportInfo");
-        var attachmentsDirectoryPath = _fileSystem.PathCombine(baseDirectoryPath, "Attachments");
-        var localZipFileName = string.Format("SupportInfo_{0}.zip", timestamp);
-        var supportInfoZipFilePath = _fileSystem.PathCombine(baseDirectoryPath, localZipFileName);
-        var attachmentsZipFileName = string.Format("Attachments_{0}.zip", timestamp);
+        var supportInfoDirectoryPath = _fileSystem.PathCombine(baseDirectoryPath, Constants.SupportInfoDirectoryName);
+        var attachmentsDirectoryPath = _fileSystem.PathCombine(baseDirectoryPath, Constants.AttachmentsDirectoryName);
+        var supportInfoZipFileName = string.Format(Constants.SupportInfoFileNameFormat, timestamp);
+        var supportInfoZipFilePath = _fileSystem.PathCombine(baseDirectoryPath, supportInfoZipFileName);
+        var attachmentsZipFileName = string.Format(Constants.AttachmentsFileNameFormat, timestamp);
         var attachmentsZipFilePath = _fileSystem.PathCombine(baseDirectoryPath, attachmentsZipFileName);
 
         // A folder with the same minute stamp is removed so the run always starts empty.

@@ -53,8 +53,8 @@ public class ObsLinkApplicationSupportUseCase : IObsLinkApplicationSupportUseCas
 
             // The path relative to the OBS Link folder is kept, so files with the same name in
             // different subfolders land on different target paths.
-            var fileName = Path.GetRelativePath(obsLinkApplicationSupportPath, file);
-            _fileSystem.Copy(file, $"{output}/{ObsLinkApplicationSupportDirectoryName}/{fileName}");
+            var relativePath = Path.GetRelativePath(obsLinkApplicationSupportPath, file);
+            _fileSystem.Copy(file, $"{output}/{ObsLinkApplicationSupportDirectoryName}/{relativePath}");
         }
 
         _logger.LogInformation("Collect OBS Link Application Support end!");

@@ -62,8 +62,8 @@ public class ObvotoLogsUseCase : IObvotoLogsUseCase
 
                     // The path relative to the log folder is kept, so files with the same name in
                     // different subfolders land on different target paths.
-                    var file = Path.GetRelativePath(subDirectoryPath, subDirectoryFile);
-                    _fileSystem.Copy(subDirectoryFile, $"{output}{Constants.PathSeparator}{splitPath[length - 1]}{Constants.PathSeparator}{file}");
+                    var relativePath = Path.GetRelativePath(subDirectoryPath, subDirectoryFile);
+                    _fileSystem.Copy(subDirectoryFile, $"{output}{Constants.PathSeparator}{splitPath[length - 1]}{Constants.PathSeparator}{relativePath}");
                 }
             }
         }

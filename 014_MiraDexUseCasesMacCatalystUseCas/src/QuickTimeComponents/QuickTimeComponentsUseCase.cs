@@ -31,8 +31,8 @@ public class QuickTimeComponentsUseCase : IQuickTimeComponentsUseCase
         
         // Only the output path is quoted and escaped; the constant folder path has no spaces, so
         // it goes in unquoted.
-        var process = $"ls -al {QuickTimeComponentsDirectoryPath} > '{output?.Replace("'", "'\\''")}'/quickTime.txt";
-        await _spawnProcess.ExecuteBash(process, cancellationToken);
+        var command = $"ls -al {QuickTimeComponentsDirectoryPath} > '{output?.Replace("'", "'\\''")}'/quickTime.txt";
+        await _spawnProcess.ExecuteBash(command, cancellationToken);
         
         // Shell redirection creates the file even when ls fails, so this check only catches a
         // failed spawn or an unwritable output.

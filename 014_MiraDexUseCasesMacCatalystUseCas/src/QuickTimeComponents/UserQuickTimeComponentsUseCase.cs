@@ -31,8 +31,8 @@ public class UserQuickTimeComponentsUseCase : IUserQuickTimeComponentsUseCase
         
         // The "~" is left unquoted on purpose so bash expands it to the home folder; quoting it
         // would list a literal "~" path.
-        var process = $"ls -al {UserQuickTimeComponentsDirectoryPath} > '{output?.Replace("'", "'\\''")}'/quickTimeUser.txt";
-        await _spawnProcess.ExecuteBash(process, cancellationToken);
+        var command = $"ls -al {UserQuickTimeComponentsDirectoryPath} > '{output?.Replace("'", "'\\''")}'/quickTimeUser.txt";
+        await _spawnProcess.ExecuteBash(command, cancellationToken);
         
         // The file exists even when ls reports an error, because the redirection creates it first.
         if (!_fileSystem.Exists($"{output}/quickTimeUser.txt"))

@@ -45,18 +45,18 @@ public class SentryUseCase : ISentryUseCase
         
         // awk prints the third field of the line containing UUID, i.e. the value after "Hardware
         // UUID:".
-        var systemIdProcess = "system_profiler SPHardwareDataType | awk '/UUID/ {print $3}'";
-        var systemId = await _spawnProcess.ExecuteBashReturnOutput(systemIdProcess, cancellationToken);
+        var systemIdCommand = "system_profiler SPHardwareDataType | awk '/UUID/ {print $3}'";
+        var systemId = await _spawnProcess.ExecuteBashReturnOutput(systemIdCommand, cancellationToken);
         systemId = systemId.Trim();
         // The system row has no real timestamp, so it gets DateTime.MinValue, shown as
         // 0001-01-01T00:00:00.
         listPayload.Add(("System", systemId, DateTime.MinValue.ToString("yyyy-MM-ddTHH:mm:ss")));
         
-        var preferencesPath = _directorySystem.GetFiles(_obvotoProductPreferencesPath, "com.obvoto.*.plist");
-        foreach (var preferencesFile in preferencesPath)
+        var preferencesFiles = _directorySystem.GetFiles(_obvotoProductPreferencesPath, "com.obvoto.*.plist");
+        foreach (var preferencesFile in preferencesFiles)
         {
-            // The cast assumes the plist root is a dictionary; any other root throws.
-            var preferencesFileContent = (Dictionary<string, object>)_plist.Read(preferencesFile);
+            // Read assumes the plist root is a dictionary; any other root throws.
+            var preferencesFileContent = _plist.Read(preferencesFile);
             var findClientIdentifier = preferencesFileContent
                 .Where(x => x.Key.StartsWith("client_identifier"))
                 .Where(x => x.Key != "client_identifier_system_coefficient")

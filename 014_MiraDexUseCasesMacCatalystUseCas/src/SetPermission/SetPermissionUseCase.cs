@@ -25,8 +25,8 @@ public class SetPermissionUseCase : ISetPermissionUseCase
 
         // Each single quote becomes '\'' so the path stays one quoted shell word, e.g. a'b becomes
         // 'a'\''b'. A null output gives ''.
-        var process = $"/bin/chmod -R 0777 '{output?.Replace("'", "'\\''")}'";
-        await _spawnProcess.ExecuteBash(process, cancellationToken);
+        var command = $"/bin/chmod -R 0777 '{output?.Replace("'", "'\\''")}'";
+        await _spawnProcess.ExecuteBash(command, cancellationToken);
 
         _logger.LogInformation("Set permission end!");
     }

@@ -71,7 +71,7 @@ public class DownloadInstallerUseCase : IDownloadInstallerUseCase
         int retryCount = 0;
 
         // Generate file paths
-        string tempZipPath = _fileSystem.PathCombine(output, $"MiraDex_{version}_macOS.zip");
+        string tempZipPath = _fileSystem.PathCombine(output, string.Format(MiraDex.Core.Constants.MacInstallerZipFileNameFormat, version));
         _logger.LogDebug("Installer will be saved to: {FilePath}", tempZipPath);
 
         // Ensure output directory exists

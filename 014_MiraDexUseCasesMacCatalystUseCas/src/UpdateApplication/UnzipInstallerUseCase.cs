@@ -58,7 +58,7 @@ public class UnzipInstallerUseCase : IUnzipInstallerUseCase
         cancellationToken.ThrowIfCancellationRequested();
 
         // Generate file path
-        string tempZipPath = _fileSystem.PathCombine(output, $"MiraDex_{version}_macOS.zip");
+        string tempZipPath = _fileSystem.PathCombine(output, string.Format(MiraDex.Core.Constants.MacInstallerZipFileNameFormat, version));
 
         if (!_fileSystem.Exists(tempZipPath))
         {
