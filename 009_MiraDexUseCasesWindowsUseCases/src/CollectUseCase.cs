@@ -48,7 +48,7 @@ public class CollectUseCase : ICollectUseCase
     private readonly IMinidumpUseCase _minidumpUseCase;
     private readonly IDeviceInstallLogUseCase _deviceInstallLogUseCase;
     private readonly ICreateTempDirectoryUseCase _createTempDirectoryUseCase;
-    private readonly IProgramDataObvotoUseCase _programDataUseCase;
+    private readonly IProgramDataObvotoUseCase _programDataObvotoUseCase;
     private readonly IProgramDataXSplitUseCase _programDataXSplitUseCase;
     private readonly IObvotoUseCase _obvotoUseCase;
     private readonly IObsStudioUseCase _obsStudioUseCase;
@@ -122,7 +122,7 @@ public class CollectUseCase : ICollectUseCase
         _minidumpUseCase = minidumpUseCase;
         _deviceInstallLogUseCase = deviceInstallLogUseCase;
         _createTempDirectoryUseCase = createTempDirectoryUseCase;
-        _programDataUseCase = programDataUseCase;
+        _programDataObvotoUseCase = programDataUseCase;
         _programDataXSplitUseCase = programDataXSplitUseCase;
         _obvotoUseCase = obvotoUseCase;
         _obsStudioUseCase = obsStudioUseCase;
@@ -284,9 +284,9 @@ public class CollectUseCase : ICollectUseCase
     /// isCrashDumps. An unmapped state logs a warning and returns a completed task, so it still
     /// counts as progress.
     /// </summary>
-    private Task GetTaskFromKey(CollectStateEnum enumEnum, bool isCrashDumps, string outputPath, CancellationToken cancellationToken = default)
+    private Task GetTaskFromKey(CollectStateEnum state, bool isCrashDumps, string outputPath, CancellationToken cancellationToken = default)
     {
-        switch (enumEnum)
+        switch (state)
         {
             case CollectStateEnum.AppEventLog:
                 return _appEventLogUseCase.Collect(outputPath, cancellationToken);
@@ -325,7 +325,7 @@ public class CollectUseCase : ICollectUseCase
                 return _processListUseCase.Collect(outputPath, cancellationToken);
 
             case CollectStateEnum.ProgramData:
-                return _programDataUseCase.Collect(outputPath, cancellationToken);
+                return _programDataObvotoUseCase.Collect(outputPath, cancellationToken);
 
             case CollectStateEnum.ProgramDataXSplit:
                 return _programDataXSplitUseCase.Collect(outputPath, cancellationToken);
@@ -390,7 +390,7 @@ public class CollectUseCase : ICollectUseCase
             default:
                 // The placeholder "@Key" does not match the braced template syntax, so the state
                 // value does not appear in the message text.
-                _logger.LogWarning("Unknown use case for key: @Key", enumEnum);
+                _logger.LogWarning("Unknown use case for key: @Key", state);
                 return Task.CompletedTask;
         }
     }

@@ -62,11 +62,11 @@ public class StreamDeckPluginLogsUseCase : IStreamDeckPluginLogsUseCase
             
             var logFileName = _fileSystem.GetFileName(logFile);
             var logFileFolderPath = _fileSystem.GetParentPath(logFile);
-            var sourceDirectoryPath = output + Constants.PathSeparator + StreamDeckPluginLogsDirectoryName;
+            var destinationRootPath = output + Constants.PathSeparator + StreamDeckPluginLogsDirectoryName;
             // The resolved plugin root is swapped for the output root. For example,
             // "<plugins>\com.obvoto.a.sdPlugin\logs" becomes
             // "<output>\StreamDeckPlugins\com.obvoto.a.sdPlugin\logs".
-            var destinationDirectoryPath = logFileFolderPath.Replace(streamDeckPluginLogsPath, sourceDirectoryPath) ?? "";
+            var destinationDirectoryPath = logFileFolderPath.Replace(streamDeckPluginLogsPath, destinationRootPath) ?? "";
          
             _fileSystem.Copy(logFile, destinationDirectoryPath + Constants.PathSeparator + logFileName);
         }

@@ -48,17 +48,17 @@ namespace MiraDex.UseCases.Windows.UseCases.CreateDirectory
 
             // The stamp has minute resolution, so 2024-05-08 14:32 local time gives "2405081432";
             // two runs in the same minute share one name.
-            var timeStamp = _timeProvider.GetLocalNow().ToString("yyMMddHHmm");
+            var timeStamp = _timeProvider.GetLocalNow().ToString(Constants.TimestampDirectoryFormat);
             var tempPath = _fileSystem.PathCombine(obvotoPath, timeStamp);
-            var supportInfoDirectoryPath = _fileSystem.PathCombine(tempPath, "SupportInfo");
-            var attachmentsDirectoryPath = _fileSystem.PathCombine(tempPath, "Attachments");
+            var supportInfoDirectoryPath = _fileSystem.PathCombine(tempPath, Constants.SupportInfoDirectoryName);
+            var attachmentsDirectoryPath = _fileSystem.PathCombine(tempPath, Constants.AttachmentsDirectoryName);
 
             // The zip files sit beside the two folders, not inside them, for example
             // "SupportInfo_2405081432.zip" under the stamped folder.
-            var supportInfoZipFilePath = string.Format("SupportInfo_{0}.zip", timeStamp);
-            var supportInfoZipFullPath = _fileSystem.PathCombine(tempPath, supportInfoZipFilePath);
-            var attachmentsZipFilePath = string.Format("Attachments_{0}.zip", timeStamp);
-            var attachmentsZipFullPath = _fileSystem.PathCombine(tempPath, attachmentsZipFilePath);
+            var supportInfoZipFileName = string.Format(Constants.SupportInfoFileNameFormat, timeStamp);
+            var supportInfoZipFullPath = _fileSystem.PathCombine(tempPath, supportInfoZipFileName);
+            var attachmentsZipFileName = string.Format(Constants.AttachmentsFileNameFormat, timeStamp);
+            var attachmentsZipFullPath = _fileSystem.PathCombine(tempPath, attachmentsZipFileName);
 
             // The root was cleared just before, so this check only matters if something recreated
             // the folder in between.

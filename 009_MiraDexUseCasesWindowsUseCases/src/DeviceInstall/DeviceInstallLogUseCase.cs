@@ -12,7 +12,7 @@ namespace MiraDex.UseCases.Windows.UseCases.DeviceInstall
     public class DeviceInstallLogUseCase
         : IDeviceInstallLogUseCase
     {
-        private readonly string _applicationDirectory;
+        private readonly string _sourceLogFilePath;
         private readonly IDirectorySystem _directorySystem;
         private readonly IFileSystem _fileSystem;
 
@@ -28,9 +28,8 @@ namespace MiraDex.UseCases.Windows.UseCases.DeviceInstall
             _logger = logger;
 
             var osPath = _fileSystem.GetOsPath();
-            // Despite the field name, this holds the path of the source log file, worked out once
-            // when the object is built.
-            _applicationDirectory = _fileSystem.PathCombine(osPath, "inf", "setupapi.dev.log");
+            // The path of the source log file, worked out once when the object is built.
+            _sourceLogFilePath = _fileSystem.PathCombine(osPath, "inf", Constants.DeviceInstallLogFileName);
         }
 
         public Task<DeviceInstallResponse> Collect(string output, CancellationToken cancellationToken = default)
@@ -43,7 +42,7 @@ namespace MiraDex.UseCases.Windows.UseCases.DeviceInstall
 
             // A missing source file yields FileNotFound, and nothing is created in the output
             // folder.
-            if (!_fileSystem.Exists(_applicationDirectory))
+            if (!_fileSystem.Exists(_sourceLogFilePath))
             {
                 // The warning logs the destination path, not the missing source path.
                 _logger.LogWarning("Directory not found: {FilePath}", output);
@@ -58,7 +57,7 @@ namespace MiraDex.UseCases.Windows.UseCases.DeviceInstall
                 return Task.FromResult(DeviceInstallResponse.DirectoryCreationFailed);
             }
 
-            _fileSystem.Copy(_applicationDirectory, output);
+            _fileSystem.Copy(_sourceLogFilePath, output);
 
             _logger.LogInformation("Collect Device Install Log end!");
 

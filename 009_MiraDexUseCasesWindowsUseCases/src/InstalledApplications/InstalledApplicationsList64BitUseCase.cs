@@ -45,7 +45,7 @@ public class InstalledApplicationsList64BitUseCase : IInstalledApplicationsList6
 
         cancellationToken.ThrowIfCancellationRequested();
 
-        var outputFromPath = _fileSystem.PathCombine(output, "Applications64bit.log");
+        var outputFilePath = _fileSystem.PathCombine(output, "Applications64bit.log");
 
         // Get registry applications and modern apps with 64-bit architecture
         var registryApplications = _registry.ReadRegistryApplications(true);
@@ -77,7 +77,7 @@ public class InstalledApplicationsList64BitUseCase : IInstalledApplicationsList6
         var outputContent = outputString.ToString();
         // The CreateFile result is ignored, so Success is returned even if the file was not
         // written.
-        _fileSystem.CreateFile(outputFromPath, outputContent);
+        _fileSystem.CreateFile(outputFilePath, outputContent);
 
         _logger.LogInformation("Collect Installed Applications 64-bit end!");
 

@@ -44,7 +44,7 @@ public class InstalledApplicationsListUseCase : IInstalledApplicationsListUseCas
 
         cancellationToken.ThrowIfCancellationRequested();
 
-        var outputFromPath = _fileSystem.PathCombine(output, "Applications.log");
+        var outputFilePath = _fileSystem.PathCombine(output, "Applications.log");
 
         // Get registry applications and modern apps with 32-bit architecture
         var registryApplications = _registry.ReadRegistryApplications(false);
@@ -76,7 +76,7 @@ public class InstalledApplicationsListUseCase : IInstalledApplicationsListUseCas
         var outputContent = outputString.ToString();
         // The CreateFile result is ignored, so Success is returned even if the file was not
         // written.
-        _fileSystem.CreateFile(outputFromPath, outputContent);
+        _fileSystem.CreateFile(outputFilePath, outputContent);
 
         _logger.LogInformation("Collect Installed Applications end!");
 

@@ -43,7 +43,7 @@ public class ProgramDataXSplitUseCase : IProgramDataXSplitUseCase
 
         if (!_directorySystem.Exists(inputPath))
         {
-            _logger.LogWarning($"{{Path}} not found", inputPath);
+            _logger.LogWarning("{Path} not found", inputPath);
 
             return Task.FromResult(ProgramDataResponse.DirectoryNotFound);
         }
@@ -61,7 +61,7 @@ public class ProgramDataXSplitUseCase : IProgramDataXSplitUseCase
             return Task.FromResult(ProgramDataResponse.Success);
         }
 
-        _logger.LogWarning($"{{Path}} not found", outputPath);
+        _logger.LogWarning("{Path} not found", outputPath);
 
         return Task.FromResult(ProgramDataResponse.DirectoryNotFound);
     }

@@ -61,8 +61,8 @@ public class UsbTreeUseCase : IUsbTreeUseCase
         var executingAssemblyName = Assembly.GetExecutingAssembly().GetName().Name;
         // Manifest resource names are the assembly name, then the folder, then the file name,
         // joined with dots.
-        var filePath = executingAssemblyName + ".EmbeddedResources." + Constants.UsbTreeExecutionName;
-        using var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(filePath);
+        var resourceName = executingAssemblyName + ".EmbeddedResources." + Constants.UsbTreeExecutionName;
+        using var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
 
         if (stream == null)
             return;

@@ -166,11 +166,11 @@ namespace MiraDex.UseCases.Windows.UseCases.UpdateApplication
         private static string BuildVersionCheckUrl()
         {
             var osVersion = Environment.OSVersion.Version.ToString();
-            var formattedOsVersion = $"{Uri.EscapeDataString(osVersion)}";
+            var formattedOsVersion = Uri.EscapeDataString(osVersion);
 
             var appVersion = Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? string.Empty;
 
-            var queryParams = $"?osName=Windows" +
+            var queryParams = "?osName=Windows" +
                               $"&osVersion={formattedOsVersion}&osPlatform={AppPlatform}&appVersion={Uri.EscapeDataString(appVersion)}&appPlatform={AppPlatform}&appLanguage={AppLanguage}";
 
             return string.Format(MiraDex.Core.Constants.AppVersionCheckBaseUrl, "windows") + queryParams;

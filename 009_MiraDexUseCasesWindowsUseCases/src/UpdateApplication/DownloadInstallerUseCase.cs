@@ -37,7 +37,7 @@ namespace MiraDex.UseCases.Windows.UseCases.UpdateApplication
             var context = new Context("Policy Timeout After n Minutes");
             var retryCount = 0;
 
-            var installerPath = _fileSystem.PathCombine(output, "MiraDex.msix");
+            var installerPath = _fileSystem.PathCombine(output, MiraDex.Core.Constants.WindowsInstallerFileName);
             _logger.LogDebug("Installer will be saved to: {FilePath}", installerPath);
 
             _fileSystem.EnsureDirectoryCreated(installerPath);
