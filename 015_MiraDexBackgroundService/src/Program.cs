@@ -63,10 +63,10 @@ public class Program
         });
         // A flag given as the last argument, or not given at all, yields an empty name.
         // RegisterSentry then replaces it with a default.
-        int appIndex = Array.FindIndex(args, w => w == "--app-name");
+        int appIndex = Array.FindIndex(args, arg => arg == "--app-name");
         string appName = appIndex >= 0 && args.Length > appIndex + 1 ? args[appIndex + 1] : string.Empty;
         LoggerConstants.ApplicationName = appName;
-        int versionIndex = Array.FindIndex(args, w => w == "--version");
+        int versionIndex = Array.FindIndex(args, arg => arg == "--version");
         string version = versionIndex >= 0 && args.Length > versionIndex + 1 ? args[versionIndex + 1] : string.Empty;
         LoggerConstants.ApplicationVersion = version;
 

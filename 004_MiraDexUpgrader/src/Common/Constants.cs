@@ -14,7 +14,7 @@ public static class Constants
     /// <summary>
     /// The name of the MSIX package installer file.
     /// </summary>
-    public static string InstallerFileName => "MiraDex.msix";
+    public static string InstallerFileName => Core.Constants.WindowsInstallerFileName;
 
 
     /// <summary>

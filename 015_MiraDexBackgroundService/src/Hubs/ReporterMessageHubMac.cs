@@ -560,12 +560,12 @@ public class ReporterMessageHubMac : Hub<IReporterMessageHubClient>, IReporterMe
 		return await ObvotoHubConnection.RunWithCancellationToken(Context.ConnectionId, async cancellationToken =>
 		{
 			var collectVersions = await _collectVersionUseCase.Collect(cancellationToken);
-			var executingAssembly = Assembly.GetExecutingAssembly().GetName();
+			var executingAssemblyName = Assembly.GetExecutingAssembly().GetName();
 			collectVersions.LibraryVersions.Add(new LibraryVersion
 			{
-				Key = executingAssembly.Name,
+				Key = executingAssemblyName.Name,
 				Name = $"BackgroundService",
-				Version = executingAssembly.Version?.ToString(4) ?? string.Empty
+				Version = executingAssemblyName.Version?.ToString(4) ?? string.Empty
 			});
 			return collectVersions;
 		}, _logger);

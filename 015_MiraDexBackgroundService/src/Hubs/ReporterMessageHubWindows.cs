@@ -543,11 +543,11 @@ public class ReporterMessageHubWindows(
         public async Task CancelCurrentTask()
         {
             var connectionId = Context.ConnectionId;
-            var cancellation = ObvotoHubConnection.GetCancellationTokenSource(connectionId);
-            if (cancellation == null)
+            var cancellationTokenSource = ObvotoHubConnection.GetCancellationTokenSource(connectionId);
+            if (cancellationTokenSource == null)
                 return;
             
-            await cancellation.CancelAsync().ConfigureAwait(false);
+            await cancellationTokenSource.CancelAsync().ConfigureAwait(false);
         }
         
         public async Task<bool> DeleteFile(string path)
