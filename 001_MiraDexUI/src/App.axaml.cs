@@ -35,14 +35,14 @@ public class App : Application
             // Removes the first data validator so validation errors are not reported twice once
             // the view models add their own validation.
             BindingPlugins.DataValidators.RemoveAt(0);
-            var collections = new ServiceCollection()
+            var serviceProvider = new ServiceCollection()
                               .RegisterServices()
                               .RegisterViewModels()
                               .BuildServiceProvider();
 
             // The service provider must be registered with Ioc before any view model is resolved,
             // since the main window's view model comes from it.
-            Ioc.Default.ConfigureServices(collections);
+            Ioc.Default.ConfigureServices(serviceProvider);
 
             desktop.MainWindow = new MainWindow
             {

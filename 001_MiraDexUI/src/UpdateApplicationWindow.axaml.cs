@@ -26,11 +26,11 @@ public partial class UpdateApplicationWindow : Window
         InitializeComponent();
         // The overlay is switched on in Opened and off in Closed, so every way of closing the
         // window, including after a successful run, undims the main window.
-        this.Opened += SaveAppStateQuestionWindow_Opened;
-        this.Closed += SaveAppStateQuestionWindow_Closed;
+        this.Opened += UpdateApplicationWindow_Opened;
+        this.Closed += UpdateApplicationWindow_Closed;
     }
 
-    private void SaveAppStateQuestionWindow_Closed(object sender, EventArgs e)
+    private void UpdateApplicationWindow_Closed(object sender, EventArgs e)
     {
         // When there is no desktop lifetime or the main window is not bound to a MainViewModel,
         // the overlay is left unchanged.
@@ -46,7 +46,7 @@ public partial class UpdateApplicationWindow : Window
         viewModel.IsOverlay = false;
     }
 
-    private void SaveAppStateQuestionWindow_Opened(object sender, EventArgs e)
+    private void UpdateApplicationWindow_Opened(object sender, EventArgs e)
     {
         // The update run is started only after the overlay is set; if the main view model cannot
         // be found, the run does not start at all.

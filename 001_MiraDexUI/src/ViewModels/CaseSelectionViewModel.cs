@@ -75,10 +75,10 @@ namespace MiraDex.UI.ViewModels
                 return;
             }
             _logger.LogDebug("Updating support info file size");
-            var memoryStorage = _memoryStorage.CurrentWorkingTempDirectory;
+            var currentWorkingTempDirectory = _memoryStorage.CurrentWorkingTempDirectory;
             // With no archive path the size is cleared, so a stale size from an earlier archive is
             // not shown.
-            if (string.IsNullOrEmpty(memoryStorage?.SupportInfoZipFilePath))
+            if (string.IsNullOrEmpty(currentWorkingTempDirectory?.SupportInfoZipFilePath))
             {
                 _logger.LogInformation("SupportInfoZipFilePath is null or empty");
                 SupportInfoFileSize = string.Empty;
@@ -87,8 +87,8 @@ namespace MiraDex.UI.ViewModels
 
             _logger.LogInformation("Getting support info file size");
             var fileSizeInBytes = Constants.IsWindows
-                    ? await _reporterMessageClient.HubServerWindows.GetFileSize(memoryStorage.SupportInfoZipFilePath)
-                    : await _reporterMessageClient.HubServerMac.GetFileSize(memoryStorage.SupportInfoZipFilePath);
+                    ? await _reporterMessageClient.HubServerWindows.GetFileSize(currentWorkingTempDirectory.SupportInfoZipFilePath)
+                    : await _reporterMessageClient.HubServerMac.GetFileSize(currentWorkingTempDirectory.SupportInfoZipFilePath);
             _logger.LogInformation("File size in bytes: {fileSizeInBytes}", fileSizeInBytes);
 
             double len = fileSizeInBytes;

@@ -479,10 +479,10 @@ public partial class HomeScreenViewModel : ViewModelBase
 
         var viewModel = Ioc.Default.GetRequiredService<RestoreAppStateQuestionViewModel>();
         viewModel.LastScreen = LastScreen;
-        var options = new RestoreAppStateQuestionWindow
+        var restoreWindow = new RestoreAppStateQuestionWindow
         {
             DataContext = viewModel
         };
-        await options.ShowDialog(mainWindow);
+        await restoreWindow.ShowDialog(mainWindow);
     }
 }

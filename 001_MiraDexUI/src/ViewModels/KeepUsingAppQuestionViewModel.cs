@@ -31,14 +31,14 @@ public partial class KeepUsingAppQuestionViewModel : ViewModelBase
         // The temp directory is removed through the platform's hub client rather than locally; a
         // false result is only logged and shutdown still follows.
         string tempDirectory = Constants.IsWindows ? Constants.WindowsTempDirectory : Constants.MacTempDirectory;
-        bool status = false;
+        bool isSuccess = false;
 
         if (Constants.IsWindows)
-            status = await _reporterMessageClient.HubServerWindows.DeleteDirectory(tempDirectory);
+            isSuccess = await _reporterMessageClient.HubServerWindows.DeleteDirectory(tempDirectory);
         else
-            status = await _reporterMessageClient.HubServerMac.DeleteDirectory(tempDirectory);
+            isSuccess = await _reporterMessageClient.HubServerMac.DeleteDirectory(tempDirectory);
         
-        if (!status)
+        if (!isSuccess)
             _logger.LogError("Failed to delete the TEMP directory: {TempDirectory}", tempDirectory);
 
         // Shutdown runs even when the delete failed, so saved state is cleared either way before

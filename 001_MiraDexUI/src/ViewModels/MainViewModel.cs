@@ -68,8 +68,8 @@ namespace MiraDex.UI.ViewModels
             {
                 // The build time shown in the banner is the executable's creation time, not its
                 // last write time; the null check here is redundant with the enclosing if.
-                DateTime lastWriteTime = string.IsNullOrEmpty(execPath) ? DateTime.MinValue : File.GetCreationTime(execPath);
-                string buildTime = lastWriteTime.ToString("MMM dd yyyy HH:mm:ss");
+                DateTime creationTime = string.IsNullOrEmpty(execPath) ? DateTime.MinValue : File.GetCreationTime(execPath);
+                string buildTime = creationTime.ToString("MMM dd yyyy HH:mm:ss");
                 string assemblyVersion = Assembly.GetEntryAssembly()?.GetName().Version?.ToString() ?? string.Empty;
                 // The banner prefers the file's product version and falls back to the assembly
                 // version, while ApplicationVersion always shows the assembly version.

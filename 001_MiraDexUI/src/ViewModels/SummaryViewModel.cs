@@ -194,10 +194,10 @@ public partial class SummaryViewModel : ViewModelBase
 
         _logger.LogDebug("Dialog window closed");
 
-        var zipResponse = _memoryStorage.CurrentWorkingTempDirectory;
+        var currentWorkingTempDirectory = _memoryStorage.CurrentWorkingTempDirectory;
 
         // Get support info file
-        if (string.IsNullOrEmpty(zipResponse?.SupportInfoZipFilePath))
+        if (string.IsNullOrEmpty(currentWorkingTempDirectory?.SupportInfoZipFilePath))
         {
           _logger.LogInformation("SupportInfoZipFilePath is null or empty");
 
@@ -207,8 +207,8 @@ public partial class SummaryViewModel : ViewModelBase
 
         _logger.LogInformation("Start zipping support info");
 
-        var sourceDirectoryName = zipResponse?.SupportInfoDirectoryPath ?? string.Empty;
-        var destinationArchiveFileName = zipResponse?.SupportInfoZipFilePath ?? string.Empty;
+        var sourceDirectoryName = currentWorkingTempDirectory?.SupportInfoDirectoryPath ?? string.Empty;
+        var destinationArchiveFileName = currentWorkingTempDirectory?.SupportInfoZipFilePath ?? string.Empty;
         ObvotoHubResponse<bool> response;
         if (Core.Constants.IsWindows)
           response = await _reporterMessageClient.HubServerWindows.ZipDirectory(

@@ -120,9 +120,9 @@ namespace MiraDex.UI.ViewModels
 				return;
 
 			// Only a window whose Name is "Main" anchors the toast; without one nothing is shown.
-			Window? window = desktop.Windows.FirstOrDefault(x => x.Name is not null && x.Name.Equals("Main"));
+			Window? mainWindow = desktop.Windows.FirstOrDefault(x => x.Name is not null && x.Name.Equals("Main"));
 
-			if (window is null)
+			if (mainWindow is null)
 				return;
 
 			ToastViewModel toastViewModel = Ioc.Default.GetRequiredService<ToastViewModel>();
@@ -133,11 +133,11 @@ namespace MiraDex.UI.ViewModels
 				DataContext = toastViewModel
 			};
 
-			PixelPoint mainWindowPosition = window.Position;
+			PixelPoint mainWindowPosition = mainWindow.Position;
 			// Centres the toast horizontally and puts it 50 above the bottom: a 1000-wide window
 			// at X=100 gives X=100+500-190=410.
-			toastWindow.Position = new PixelPoint(mainWindowPosition.X + (int)(window.Width / 2 - WidthOfToast / 2), mainWindowPosition.Y + (int)(window.Height - MarginBottomOfMainWindow));
-			await toastWindow.ShowDialog(window);
+			toastWindow.Position = new PixelPoint(mainWindowPosition.X + (int)(mainWindow.Width / 2 - WidthOfToast / 2), mainWindowPosition.Y + (int)(mainWindow.Height - MarginBottomOfMainWindow));
+			await toastWindow.ShowDialog(mainWindow);
 		}
 	}
 }

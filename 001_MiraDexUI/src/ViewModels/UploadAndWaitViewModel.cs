@@ -599,16 +599,16 @@ namespace MiraDex.UI.ViewModels
             // The answer is read in ModalWindowClosing from the shared Confirm value, not from
             // this view model.
             var viewModel = Ioc.Default.GetRequiredService<EscalateQuestionViewModel>();
-            var myModal = new EscalateQuestionWindow()
+            var escalateQuestionWindow = new EscalateQuestionWindow()
             {
                 DataContext = viewModel
             };
 
             //Register your child events...
-            myModal.Closing += ModalWindowClosing;
+            escalateQuestionWindow.Closing += ModalWindowClosing;
 
 
-            await myModal.ShowDialog(mainWindow);
+            await escalateQuestionWindow.ShowDialog(mainWindow);
         }
 
         // when modal closing to redirect screen based on the user's choice

@@ -153,15 +153,15 @@ public partial class ViewFilesViewModel : ViewModelBase
     {
         var output = new ObservableCollection<FolderAndFileCombineModel>();
         var files = Directory.GetFiles(path);
-        var folder = Directory.GetDirectories(path);
+        var folders = Directory.GetDirectories(path);
 
         // Empty directories yield an empty collection, which also ends the recursion.
-        if (files.Length == 0 && folder.Length == 0)
+        if (files.Length == 0 && folders.Length == 0)
         {
             return output;
         }
 
-        foreach (var item in folder)
+        foreach (var item in folders)
         {
             // A folder is only removable when every ancestor is removable; once a parent is
             // protected, all its descendants inherit false instead of being matched against the
@@ -464,12 +464,12 @@ public partial class ViewFilesViewModel : ViewModelBase
             return;
         }
 
-        var toastController = Ioc.Default.GetRequiredService<ToastViewModel>();
-        toastController.Label = content;
+        var toastViewModel = Ioc.Default.GetRequiredService<ToastViewModel>();
+        toastViewModel.Label = content;
 
         var toast = new ToastWindow
         {
-            DataContext = toastController
+            DataContext = toastViewModel
         };
 
         // Removal notices sit near the bottom centre of the files window; all other notices,

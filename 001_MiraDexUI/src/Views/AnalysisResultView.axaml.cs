@@ -113,7 +113,7 @@ public partial class AnalysisResultView : UserControl
 
         var children = new List<ContentSuggestion>();
         
-        foreach (Match match in matches.Cast<Match>())
+        foreach (Match match in matches)
         {
             var title = match.Groups["title"].Value;
             var url = match.Groups["url"].Value;
@@ -328,7 +328,7 @@ public partial class AnalysisResultView : UserControl
             IsVisible = suggestion.IsExpand
         };
         
-        var showMoreStackPanelFalse = new StackPanel
+        var showMoreStackPanel = new StackPanel
         {
             Height = 32,
             Orientation = Orientation.Horizontal,
@@ -336,10 +336,10 @@ public partial class AnalysisResultView : UserControl
             Spacing = 4,
             IsVisible = !suggestion.IsShowMore
         };
-        showMoreStackPanelFalse.Tapped += ShowMore_Tapped;
-        showMoreStackPanelFalse.DataContext = suggestion;
+        showMoreStackPanel.Tapped += ShowMore_Tapped;
+        showMoreStackPanel.DataContext = suggestion;
         
-        showMoreStackPanelFalse.Children.AddRange(
+        showMoreStackPanel.Children.AddRange(
         [
             new ObvotoIconButton
             {
@@ -357,7 +357,7 @@ public partial class AnalysisResultView : UserControl
             }
         ]);
 
-        var showMoreStackPanelTrue = new StackPanel
+        var showLessStackPanel = new StackPanel
         {
             Height = 32,
             Orientation = Orientation.Horizontal,
@@ -365,10 +365,10 @@ public partial class AnalysisResultView : UserControl
             Spacing = 4,
             IsVisible = suggestion.IsShowMore
         };
-        showMoreStackPanelTrue.Tapped += ShowMore_Tapped;
-        showMoreStackPanelTrue.DataContext = suggestion;
+        showLessStackPanel.Tapped += ShowMore_Tapped;
+        showLessStackPanel.DataContext = suggestion;
         
-        showMoreStackPanelTrue.Children.AddRange(
+        showLessStackPanel.Children.AddRange(
         [
             new ObvotoIconButton
             {
@@ -388,8 +388,8 @@ public partial class AnalysisResultView : UserControl
         
         showMorePanel.Children.AddRange(
         [
-            showMoreStackPanelFalse,
-            showMoreStackPanelTrue
+            showMoreStackPanel,
+            showLessStackPanel
         ]);
         
         contentStackPanel.Children.AddRange(
@@ -566,7 +566,7 @@ public partial class AnalysisResultView : UserControl
             return;
         }
 
-        if (sender is not ObvotoChipButton chips || chips.DataContext is not SuggestionModel model)
+        if (sender is not ObvotoChipButton chipButton || chipButton.DataContext is not SuggestionModel model)
         {
             return;
         }
@@ -601,7 +601,7 @@ public partial class AnalysisResultView : UserControl
             return;
         }
 
-        if (sender is not ObvotoChipButton chips || chips.DataContext is not SuggestionModel model)
+        if (sender is not ObvotoChipButton chipButton || chipButton.DataContext is not SuggestionModel model)
         {
             return;
         }

@@ -37,9 +37,9 @@ public partial class HomeScreenView : UserControl
         {
             base.OnLoaded(e);
 
-            if (DataContext is HomeScreenViewModel hsvm)
+            if (DataContext is HomeScreenViewModel viewModel)
             {
-                await hsvm.CheckUpdateCommand.ExecuteAsync(null);
+                await viewModel.CheckUpdateCommand.ExecuteAsync(null);
             }
         }
         
@@ -52,9 +52,9 @@ public partial class HomeScreenView : UserControl
 
         private void GetStartedButton_OnClick(object? sender, RoutedEventArgs e)
         {
-            if (DataContext is HomeScreenViewModel hsvm)
+            if (DataContext is HomeScreenViewModel viewModel)
             {
-                hsvm.NavigateCommand.Execute(String.Empty);
+                viewModel.NavigateCommand.Execute(String.Empty);
             }
         }
 

@@ -17,8 +17,8 @@ public partial class ConfirmWindow : Window
     public ConfirmWindow()
     {
         InitializeComponent();
-        Opened += SaveAppStateQuestionWindow_Opened;
-        Closed += SaveAppStateQuestionWindow_Closed;
+        Opened += ConfirmWindow_Opened;
+        Closed += ConfirmWindow_Closed;
     }
 
     protected override void OnApplyTemplate(Avalonia.Controls.Primitives.TemplateAppliedEventArgs e)
@@ -46,7 +46,7 @@ public partial class ConfirmWindow : Window
     /// Removes the main window's dimming overlay; skipped when there is no desktop lifetime or main
     /// view model.
     /// </summary>
-    private void SaveAppStateQuestionWindow_Closed(object? sender, EventArgs e)
+    private void ConfirmWindow_Closed(object? sender, EventArgs e)
     {
         if (Avalonia.Application.Current?.ApplicationLifetime is not IClassicDesktopStyleApplicationLifetime
                 desktopLifetime) return;
@@ -54,7 +54,7 @@ public partial class ConfirmWindow : Window
         mainVm.IsOverlay = false;
     }
 
-    private void SaveAppStateQuestionWindow_Opened(object? sender, EventArgs e)
+    private void ConfirmWindow_Opened(object? sender, EventArgs e)
     {
         if (Avalonia.Application.Current?.ApplicationLifetime is not IClassicDesktopStyleApplicationLifetime
                 desktopLifetime) return;

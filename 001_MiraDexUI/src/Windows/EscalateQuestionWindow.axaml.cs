@@ -13,8 +13,8 @@ public partial class EscalateQuestionWindow : Window
     public EscalateQuestionWindow()
     {
         this.InitializeComponent();
-        this.Opened += this.SaveAppStateQuestionWindow_Opened;
-        this.Closed += this.SaveAppStateQuestionWindow_Closed;
+        this.Opened += this.EscalateQuestionWindow_Opened;
+        this.Closed += this.EscalateQuestionWindow_Closed;
     }
 
     /// <summary>
@@ -32,7 +32,7 @@ public partial class EscalateQuestionWindow : Window
     /// Clears the main window overlay on every close, whether by Yes, No or the close button. Does
     /// nothing outside a classic desktop lifetime or without a MainViewModel.
     /// </summary>
-    private void SaveAppStateQuestionWindow_Closed(object? sender, EventArgs e)
+    private void EscalateQuestionWindow_Closed(object? sender, EventArgs e)
     {
         if (Avalonia.Application.Current?.ApplicationLifetime is not IClassicDesktopStyleApplicationLifetime desktop ||
             desktop.MainWindow?.DataContext is not MainViewModel mainVM)
@@ -43,7 +43,7 @@ public partial class EscalateQuestionWindow : Window
         mainVM.IsOverlay = false;
     }
 
-    private void SaveAppStateQuestionWindow_Opened(object? sender, EventArgs e)
+    private void EscalateQuestionWindow_Opened(object? sender, EventArgs e)
     {
         if (Avalonia.Application.Current?.ApplicationLifetime is not IClassicDesktopStyleApplicationLifetime desktop ||
             desktop.MainWindow?.DataContext is not MainViewModel mainVM)

@@ -20,11 +20,11 @@ public partial class RestoreAppStateQuestionWindow : Window
         InitializeComponent();
         // Opened and Closed drive the main window's overlay, so it stays on exactly as long as
         // this dialog is visible, whichever button closes it.
-        Opened += SaveAppStateQuestionWindow_Opened;
-        Closed += SaveAppStateQuestionWindow_Closed;
+        Opened += RestoreAppStateQuestionWindow_Opened;
+        Closed += RestoreAppStateQuestionWindow_Closed;
     }
 
-    private void SaveAppStateQuestionWindow_Closed(object? sender, EventArgs e)
+    private void RestoreAppStateQuestionWindow_Closed(object? sender, EventArgs e)
     {
         // Does nothing when there is no desktop lifetime, no main window, or its DataContext is
         // not a MainViewModel.
@@ -34,7 +34,7 @@ public partial class RestoreAppStateQuestionWindow : Window
         viewModel.IsOverlay = false;
     }
 
-    private void SaveAppStateQuestionWindow_Opened(object? sender, EventArgs e)
+    private void RestoreAppStateQuestionWindow_Opened(object? sender, EventArgs e)
     {
         if ((Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?
             .MainWindow?.DataContext is not MainViewModel viewModel) return;

@@ -23,8 +23,8 @@ public partial class ViewFilesWindow : Window
     public ViewFilesWindow()
     {
         InitializeComponent();
-        Opened += SaveAppStateQuestionWindow_Opened;
-        Closed += SaveAppStateQuestionWindow_Closed;
+        Opened += ViewFilesWindow_Opened;
+        Closed += ViewFilesWindow_Closed;
     }
 
     /// <summary>
@@ -72,7 +72,7 @@ public partial class ViewFilesWindow : Window
     /// Clears the main window overlay set on open; skipped when the main window's DataContext is
     /// not a MainViewModel.
     /// </summary>
-    private void SaveAppStateQuestionWindow_Closed(object? sender, EventArgs e)
+    private void ViewFilesWindow_Closed(object? sender, EventArgs e)
     {
         if (Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime
             {
@@ -81,7 +81,7 @@ public partial class ViewFilesWindow : Window
             mainViewModel.IsOverlay = false;
     }
 
-    private void SaveAppStateQuestionWindow_Opened(object? sender, EventArgs e)
+    private void ViewFilesWindow_Opened(object? sender, EventArgs e)
     {
         if (Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime
             {

@@ -134,8 +134,8 @@ public class ObvotoChipPopover : TemplatedControl
                     break;
                 // Resets the slider to 0 and raises ValueChanged, just as unchecking boxes raises
                 // IsCheckedChanged, so clearing fires ItemValueChanged once per changed control.
-                case Slider radioButton:
-                    radioButton.Value = 0;
+                case Slider slider:
+                    slider.Value = 0;
                     break;
             }
         }
@@ -145,11 +145,11 @@ public class ObvotoChipPopover : TemplatedControl
     {
         base.OnApplyTemplate(e);
 
-        var _body = e.NameScope.Find<Avalonia.Controls.Panel>(BodyContainerName);
+        var body = e.NameScope.Find<Avalonia.Controls.Panel>(BodyContainerName);
 
         // Assumes the template contains a Panel named PART_Body; if it is missing this throws.
         // Re-applying the template adds another body panel and replaces _stackPanelBody.
-        GeneratePartBody(_body!);
+        GeneratePartBody(body!);
     }
 
     public void ClosePopup()

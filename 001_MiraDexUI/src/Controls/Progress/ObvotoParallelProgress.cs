@@ -112,24 +112,24 @@ public class ObvotoParallelProgress : TemplatedControl
 
             if (!_groupCardElements.TryGetValue(group.Key, out var card)) return;
             
-            var doneState = group.Value.Count(x => _listCompletedState.Contains(x));
+            var doneCount = group.Value.Count(x => _listCompletedState.Contains(x));
 
             // A group reaches this branch once, on the report that completes its last step,
             // because repeated steps were already rejected above. That keeps the completed-group
             // count exact.
-            if (doneState == group.Value.Count) 
+            if (doneCount == group.Value.Count) 
             {
                 _completedGroupCount++;
                 card.Ring.IsVisible = false;
                 card.CompletedIndicator.IsVisible = true;
                 card.BottomBar.Background = GetBrush("Green70");
-                card.StatusText.Text = $"{LanguageUtils.GetLanguageResource("CollectingStatusCompleted")} {doneState}/{group.Value.Count}";
+                card.StatusText.Text = $"{LanguageUtils.GetLanguageResource("CollectingStatusCompleted")} {doneCount}/{group.Value.Count}";
                 _tasksText.Text = $"{_completedGroupCount} of {DictionaryGroupState.Count} tasks completed";
             }
             else
             {
                 card.BottomBar.Background = GetBrush("Blue40");
-                card.StatusText.Text = $"{GetStatusPrefix(group.Key)} {doneState}/{group.Value.Count}";
+                card.StatusText.Text = $"{GetStatusPrefix(group.Key)} {doneCount}/{group.Value.Count}";
             }
         });
     }
@@ -405,7 +405,7 @@ public class ObvotoParallelProgress : TemplatedControl
     /// </summary>
     private IBrush GetBrush(string resourceKey)
     {
-        if (this.TryFindResource(resourceKey, ActualThemeVariant, out var brush) && brush is Color color) return new SolidColorBrush(color);
+        if (this.TryFindResource(resourceKey, ActualThemeVariant, out var resource) && resource is Color color) return new SolidColorBrush(color);
         return Brushes.Transparent;
     }
 }
