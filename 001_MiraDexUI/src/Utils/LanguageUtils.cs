@@ -22,7 +22,7 @@ public static class LanguageUtils
     /// </summary>
     public static void ChangeToOsLanguage()
     {
-        ChangeLanguage(EnumExtensionMethods.ToEnum(Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName, IsoLanguageCode.English, true));
+        ChangeLanguage(EnumExtensionMethods.ToEnum(Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName, DefaultLanguageCode, true));
     }
 
     public static void ChangeLanguage(IsoLanguageCode isoLanguageCode)

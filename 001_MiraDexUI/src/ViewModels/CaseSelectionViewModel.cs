@@ -205,13 +205,13 @@ namespace MiraDex.UI.ViewModels
         [RelayCommand]
         private void Navigate(string parameter = "")
         {
-            if (parameter == "DD-001" || parameter == "DD-002")
+            if (parameter == ScreenCode.TicketDescriptionScreenWithTicket || parameter == ScreenCode.TicketDescriptionScreenWithoutTicket)
             {
                 _logger.LogInformation("Navigating to Ticket Description screen");
                 // Both codes lead to the ticket description screen; only "DD-001" marks the user
                 // as already having a ticket, while "DD-002" sets it to false. Any other parameter
                 // does nothing.
-                _router.GoTo<TicketDescriptionViewModel>().IsHaveATicket = "DD-001".Equals(parameter);
+                _router.GoTo<TicketDescriptionViewModel>().IsHaveATicket = ScreenCode.TicketDescriptionScreenWithTicket.Equals(parameter);
             }
         }
     }

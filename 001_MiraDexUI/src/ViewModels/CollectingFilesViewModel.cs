@@ -102,7 +102,7 @@ public partial class CollectingFilesViewModel : ViewModelBase
 
         switch (parameter)
         {
-            case "AA":
+            case ScreenCode.HomeScreen:
             {
                 _logger.LogInformation("Navigating to Home screen");
 
@@ -113,7 +113,7 @@ public partial class CollectingFilesViewModel : ViewModelBase
 
                 break;
             }
-            case "CC":
+            case ScreenCode.CaseSelectionScreen:
             {
                 _logger.LogInformation("Navigating to Case Selection screen");
                 _router.GoTo<CaseSelectionViewModel>();
@@ -439,7 +439,7 @@ public partial class CollectingFilesViewModel : ViewModelBase
             // nothing below the top level is marked deletable.
             output.Add(new FolderAndFileCombineModel(dirInfo.Name, sizeInByte
                 , GetSizeLabel(sizeInByte)
-                , "File folder"
+                , FileType.FileFolder
                 , item
                 , level
                 , true
@@ -472,14 +472,14 @@ public partial class CollectingFilesViewModel : ViewModelBase
     {
         return extension switch
         {
-            ".log" => "Text Document",
-            ".txt" => "TXT File",
-            ".evtx" => "Event Log",
-            ".csv" => "ET.XIs.6",
-            ".xml" => "xmlfile",
-            ".nfo" => "System Information File",
-            ".json" => "JSON File",
-            ".bin" => "BIN File",
+            Extension.TextDocument => FileType.TextDocument,
+            Extension.TXTFile => FileType.TXTFile,
+            Extension.EventLog => FileType.EventLog,
+            Extension.CSV => FileType.CSV,
+            Extension.XML => FileType.XML,
+            Extension.SystemInformationFile => FileType.SystemInformationFile,
+            Extension.JSONFile => FileType.JSONFile,
+            Extension.BINFile => FileType.BINFile,
             _ => extension
         };
     }

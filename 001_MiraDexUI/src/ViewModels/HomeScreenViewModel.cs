@@ -60,7 +60,7 @@ public partial class HomeScreenViewModel : ViewModelBase
                 Title = LanguageUtils.GetLanguageResource("ConfirmAutoUpdateTitle"),
                 NoTitle = LanguageUtils.GetLanguageResource("ConfirmAutoUpdateNoTitle"),
                 YesTitle = LanguageUtils.GetLanguageResource("ConfirmAutoUpdateYesTitle"),
-                Key = "AUTO_UPDATE",
+                Key = ConfirmKey.AutoUpdate,
                 IsDanger = false
             }
         ];
@@ -133,7 +133,7 @@ public partial class HomeScreenViewModel : ViewModelBase
 
         _memoryStorage.VersionInfomationApplication = response.Result;
         _logger.LogInformation($"New version {_memoryStorage.VersionInfomationApplication?.NewVersion} is available");
-        ShowConfirmDialogCommand.Execute("AUTO_UPDATE");
+        ShowConfirmDialogCommand.Execute(ConfirmKey.AutoUpdate);
     }
     
     /// <summary>
@@ -193,7 +193,7 @@ public partial class HomeScreenViewModel : ViewModelBase
 
         // The Content string is formatted in place, so a second call would format the text that
         // already has the version in it.
-        if (key == "AUTO_UPDATE" && Constants.Confirm.Content is not null)
+        if (key == ConfirmKey.AutoUpdate && Constants.Confirm.Content is not null)
         {
             Constants.Confirm.Content = string.Format(
                 Constants.Confirm.Content,
@@ -207,7 +207,7 @@ public partial class HomeScreenViewModel : ViewModelBase
         {
             if (Constants.Confirm?.IsYesAction != true)
             {
-                if (key == "AUTO_UPDATE")
+                if (key == ConfirmKey.AutoUpdate)
                 {
                     _logger.LogInformation("User choosed to remind about update later");
                     _memoryStorage.IsRemindUpdateApplication = true;
@@ -228,7 +228,7 @@ public partial class HomeScreenViewModel : ViewModelBase
     [RelayCommand]
     private void ExecuteYesAction()
     {
-        if (Constants.Confirm?.Key == "AUTO_UPDATE")
+        if (Constants.Confirm?.Key == ConfirmKey.AutoUpdate)
         {
             AutoUpdateApplication();
         }
@@ -264,17 +264,17 @@ public partial class HomeScreenViewModel : ViewModelBase
 
             var currentProcessId = WindowsProcess.GetCurrentProcess().Id;
             var outputDirectory = MiraDex.Core.Constants.WindowsUpdateDirectory;
-            var mainAppProtocol = "miradex:";
+            var mainAppProtocol = Core.Constants.WindowsMainAppProtocol;
 
             var mainAppDir = Path.GetDirectoryName(Environment.ProcessPath ?? string.Empty) ?? string.Empty;
-            const string upgraderExe = "MiraDex.Upgrader.exe";
+            const string upgraderExe = Core.Constants.WindowsUpgraderExecutableName;
             
-            var upgraderPath = Path.Combine(mainAppDir, "Upgrader", upgraderExe);
+            var upgraderPath = Path.Combine(mainAppDir, Core.Constants.UpgraderDirectoryName, upgraderExe);
             if (!File.Exists(upgraderPath))
             {
                 // Falls back to an Upgrader folder next to the parent of the app directory, and
                 // this path is not checked for existence.
-                upgraderPath = Path.Combine(Path.GetDirectoryName(mainAppDir) ?? mainAppDir, "Upgrader", upgraderExe);
+                upgraderPath = Path.Combine(Path.GetDirectoryName(mainAppDir) ?? mainAppDir, Core.Constants.UpgraderDirectoryName, upgraderExe);
             }
 
             // This string is used only for the log message; the real arguments are passed

@@ -37,7 +37,7 @@ namespace MiraDex.UI.ViewModels
                 Title = LanguageUtils.GetLanguageResource("ConfirmAutoUpdateTitle"),
                 NoTitle = LanguageUtils.GetLanguageResource("ConfirmAutoUpdateNoTitle"),
                 YesTitle = LanguageUtils.GetLanguageResource("ConfirmAutoUpdateYesTitle"),
-                Key = "AUTO_UPDATE",
+                Key = ConfirmKey.AutoUpdate,
                 IsDanger = false
             }
         ];
@@ -123,16 +123,16 @@ namespace MiraDex.UI.ViewModels
             // previous code, so changing a code breaks the mapping of state saved earlier.
             LastScreen = viewModelBase.GetType().Name switch
             {
-                nameof(HomeScreenViewModel) => "AA",
-                nameof(CollectingFilesViewModel) => "BB",
-                nameof(CaseSelectionViewModel)  => "CC",
-                nameof(TicketDescriptionViewModel) => "DD",
-                nameof(SummaryViewModel) => "EE",
-                nameof(ViewFilesViewModel) => "GG",
-                nameof(UploadAndWaitViewModel) => "HH",
-                nameof(AnalysisResultViewModel) => "II",
-                nameof(UpdatingSupportCaseViewModel) => "KK",
-                nameof(SendSuggestionViewModel) => "LL",
+                nameof(HomeScreenViewModel) => ScreenCode.HomeScreen,
+                nameof(CollectingFilesViewModel) => ScreenCode.CollectingFilesScreen,
+                nameof(CaseSelectionViewModel)  => ScreenCode.CaseSelectionScreen,
+                nameof(TicketDescriptionViewModel) => ScreenCode.TicketDescriptionScreen,
+                nameof(SummaryViewModel) => ScreenCode.SummaryScreen,
+                nameof(ViewFilesViewModel) => ScreenCode.ViewFilesScreen,
+                nameof(UploadAndWaitViewModel) => ScreenCode.UploadAndWaitScreen,
+                nameof(AnalysisResultViewModel) => ScreenCode.AnalysisResultScreen,
+                nameof(UpdatingSupportCaseViewModel) => ScreenCode.UpdatingSupportCaseScreen,
+                nameof(SendSuggestionViewModel) => ScreenCode.SendSuggestionScreen,
                 _ => LastScreen
             };
                 
@@ -156,7 +156,7 @@ namespace MiraDex.UI.ViewModels
             }
             else
             {
-                ShowConfirmDialogCommand.Execute("AUTO_UPDATE");
+                ShowConfirmDialogCommand.Execute(ConfirmKey.AutoUpdate);
             }
         }
 
@@ -180,7 +180,7 @@ namespace MiraDex.UI.ViewModels
                 return;
 
             // If the confirmation is for Auto Update, replace the {0} token with the new version
-            if (key == "AUTO_UPDATE" && Constants.Confirm.Content != null)
+            if (key == ConfirmKey.AutoUpdate && Constants.Confirm.Content != null)
             {
                 // This formats the shared entry in place, so the {0} token is gone after the first
                 // display and a later display keeps the first version text.
@@ -202,7 +202,7 @@ namespace MiraDex.UI.ViewModels
 
                 if (!Constants.Confirm.IsYesAction)
                 {
-                    if (key == "AUTO_UPDATE")
+                    if (key == ConfirmKey.AutoUpdate)
                     {
                         _logger.LogInformation("User choosed to remind about update later");
 
@@ -227,7 +227,7 @@ namespace MiraDex.UI.ViewModels
         [RelayCommand]
         private void ExecuteYesAction()
         {
-            if (Constants.Confirm?.Key == "AUTO_UPDATE")
+            if (Constants.Confirm?.Key == ConfirmKey.AutoUpdate)
             {
                 AutoUpdateApplication();
             }
@@ -272,17 +272,17 @@ namespace MiraDex.UI.ViewModels
                 string outputPath = Core.Constants.WindowsUpdateDirectory;
                 
                 // Prepare protocol path
-                string protocolPath = "miradex:" ;
+                string protocolPath = Core.Constants.WindowsMainAppProtocol;
 
                 // Check if the upgrader executable exists
                 var mainDir = Path.GetDirectoryName(Environment.ProcessPath ?? string.Empty) ?? string.Empty;
-                var exeName = "MiraDex.Upgrader.exe";
-                string upgraderPath = Path.Combine(mainDir, "Upgrader", exeName);
+                var exeName = Core.Constants.WindowsUpgraderExecutableName;
+                string upgraderPath = Path.Combine(mainDir, Core.Constants.UpgraderDirectoryName, exeName);
                 
                 if (!File.Exists(upgraderPath))
                 {
                     // Try ../Upgrader/ relative to root if publish structure differs
-                    upgraderPath = Path.Combine(Path.GetDirectoryName(mainDir) ?? mainDir, "Upgrader", exeName);
+                    upgraderPath = Path.Combine(Path.GetDirectoryName(mainDir) ?? mainDir, Core.Constants.UpgraderDirectoryName, exeName);
                 }
 
                 // Build arguments
@@ -451,7 +451,7 @@ namespace MiraDex.UI.ViewModels
 
             // Home ("AA"), "KK" or no recorded screen has nothing to resume, so state is cleared
             // and the app shuts down without asking.
-            if (string.IsNullOrEmpty(LastScreen) || LastScreen is "AA" or "KK")
+            if (string.IsNullOrEmpty(LastScreen) || LastScreen is ScreenCode.HomeScreen or ScreenCode.UpdatingSupportCaseScreen)
             {
                 _logger.LogInformation("No need to save application state, clearing cache and closing the application");
                 AppStateUtil.Clear();

@@ -93,44 +93,44 @@ public partial class RestoreAppStateQuestionViewModel : ViewModelBase
         // instead of leaving the user stuck.
         switch (screenCode)
         {
-            case "AA":
+            case Common.ScreenCode.HomeScreen:
                 _logger.LogInformation("Navigating to Home screen");
                 _router.GoTo<HomeScreenViewModel>();
                 break;
-            case "BB":
+            case Common.ScreenCode.CollectingFilesScreen:
                 _logger.LogInformation("Navigating to Collecting Files screen");
                 _router.GoTo<CollectingFilesViewModel>();
                 break;
-            case "CC":
+            case Common.ScreenCode.CaseSelectionScreen:
                 _logger.LogInformation("Navigating to Case Selection screen");
                 _router.GoTo<CaseSelectionViewModel>();
                 break;
-            case "DD":
+            case Common.ScreenCode.TicketDescriptionScreen:
                 _logger.LogInformation("Navigating to Ticket Description screen");
                 _router.GoTo<TicketDescriptionViewModel>();
                 break;
-            case "EE":
+            case Common.ScreenCode.SummaryScreen:
                 _logger.LogInformation("Navigating to Summary screen");
                 _router.GoTo<SummaryViewModel>();
                 break;
-            case "GG":
+            case Common.ScreenCode.ViewFilesScreen:
                 // View Files is a dialog of the Summary screen, not a route: resume on Summary.
                 _logger.LogInformation("Navigating to View Files screen");
                 _router.GoTo<SummaryViewModel>();
                 break;
-            case "HH":
+            case Common.ScreenCode.UploadAndWaitScreen:
                 _logger.LogInformation("Navigating to Upload And Wait screen");
                 _router.GoTo<UploadAndWaitViewModel>();
                 break;
-            case "LL":
+            case Common.ScreenCode.SendSuggestionScreen:
                 _logger.LogInformation("Navigating to Send Suggestion screen");
                 _router.GoTo<SendSuggestionViewModel>();
                 break;
-            case "II":
+            case Common.ScreenCode.AnalysisResultScreen:
                 _logger.LogInformation("Navigating to Analysis Result screen");
                 _router.GoTo<AnalysisResultViewModel>();
                 break;
-            case "KK":
+            case Common.ScreenCode.UpdatingSupportCaseScreen:
                 _logger.LogInformation("Navigating to Updating Support Case screen");
                 _router.GoTo<UpdatingSupportCaseViewModel>();
                 break;

@@ -86,14 +86,14 @@ public partial class SendSuggestionViewModel : ViewModelBase
         // Any parameter other than these two codes is ignored and no navigation happens.
         switch (parameter)
         {
-            case "EE":
+            case ScreenCode.SummaryScreen:
             {
                 _logger.LogInformation("Navigating to Summary screen");
                 var viewModel = _router.GoTo<SummaryViewModel>();
                 viewModel.IsHaveATicket = IsHaveATicket;
                 break;
             }
-            case "KK":
+            case ScreenCode.UpdatingSupportCaseScreen:
             {
                 _logger.LogInformation("Navigating to Updating Support Case screen");
                 var viewModel = _router.GoTo<UpdatingSupportCaseViewModel>();

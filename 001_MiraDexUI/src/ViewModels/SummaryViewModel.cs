@@ -39,7 +39,7 @@ public partial class SummaryViewModel : ViewModelBase
       Title = string.Empty,
       NoTitle = GetLanguageResource("CancelButtonText"),
       YesTitle = GetLanguageResource("ConfirmRemoveFileFolderYesTitle"),
-      Key = "REMOVE_FILE_FOLDER",
+      Key = ConfirmKey.RemoveFileFolder,
       IsDanger = true
     }
   ];
@@ -118,7 +118,7 @@ public partial class SummaryViewModel : ViewModelBase
 
     switch (parameter)
     {
-      case "DD":
+      case ScreenCode.TicketDescriptionScreen:
         _logger.LogInformation("Navigating to Ticket Description screen");
         var ticketDescriptionDataContext = _router.GoTo<TicketDescriptionViewModel>();
         // These values are set after GoTo has created or activated the target view model, so they
@@ -126,7 +126,7 @@ public partial class SummaryViewModel : ViewModelBase
         ticketDescriptionDataContext.TicketDescription = TicketDescription;
         ticketDescriptionDataContext.IsHaveATicket = IsHaveATicket;
         break;
-      case "HH":
+      case ScreenCode.UploadAndWaitScreen:
         _logger.LogInformation("Navigating to Upload and Wait screen");
         var uploadAndWaitDataContext = _router.GoTo<UploadAndWaitViewModel>();
         uploadAndWaitDataContext.TicketDescription = TicketDescription;
@@ -335,7 +335,7 @@ public partial class SummaryViewModel : ViewModelBase
 
     // The title is only rewritten when a file is selected. Otherwise the shared model keeps the
     // title from the previous use, or an empty string the first time.
-    if (key.Equals("REMOVE_FILE_FOLDER") && CurrentSelectedFile is not null)
+    if (key.Equals(ConfirmKey.RemoveFileFolder) && CurrentSelectedFile is not null)
       Constants.Confirm.Title =
         string.Format(GetLanguageResource("ConfirmRemoveFileFolderTitle"), CurrentSelectedFile.FileName);
 
@@ -386,7 +386,7 @@ public partial class SummaryViewModel : ViewModelBase
   [RelayCommand]
   private void ExecuteYesAction()
   {
-    if (Constants.Confirm?.Key == "REMOVE_FILE_FOLDER")
+    if (Constants.Confirm?.Key == ConfirmKey.RemoveFileFolder)
       DeleteFileCommand.Execute(null);
   }
 }

@@ -5,6 +5,7 @@ using MiraDex.Core.Plugins.Logger;
 using MiraDex.UI.Models;
 using MiraDex.UI.Utils;
 
+using MiraDex.UI.Common;
 namespace MiraDex.UI.ViewModels
 {
     public partial class TicketDescriptionViewModel : ViewModelBase
@@ -66,11 +67,11 @@ namespace MiraDex.UI.ViewModels
 
             switch (parameter)
             {
-                case "CC":
+                case ScreenCode.CaseSelectionScreen:
                     _logger.LogInformation("Navigating to Case Selection screen");
                     _router.GoTo<CaseSelectionViewModel>();
                     break;
-                case "EE":
+                case ScreenCode.SummaryScreen:
                     _logger.LogInformation("Navigating to Summary screen");
                     // The summary values are set after GoTo returns the target, so the summary
                     // screen receives the same description object rather than a copy; unknown

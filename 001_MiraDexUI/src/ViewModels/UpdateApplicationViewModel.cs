@@ -97,7 +97,7 @@ namespace MiraDex.UI.ViewModels
             var directory = Core.Constants.MacUpdateDirectory;
             // The installer bundle name is fixed, so the archive must unpack to exactly this name
             // inside the update directory.
-            var installerPath = directory + Core.Constants.PathSeparator + "MiraDexInstaller.app";
+            var installerPath = directory + Core.Constants.PathSeparator + Core.Constants.MacInstallerFileName;
             try
             {
                 var response = await _reporterMessageClient.HubServerMac.RunInstaller(installerPath);

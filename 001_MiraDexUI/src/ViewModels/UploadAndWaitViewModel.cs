@@ -126,7 +126,7 @@ namespace MiraDex.UI.ViewModels
 
             switch (parameter)
             {
-                case "KK":
+                case ScreenCode.UpdatingSupportCaseScreen:
                 {
                     _logger.LogInformation("Navigating to Updating Support Case screen");
 
@@ -138,7 +138,7 @@ namespace MiraDex.UI.ViewModels
 
                     break;
                 }
-                case "II":
+                case ScreenCode.AnalysisResultScreen:
                 {
                     _logger.LogInformation("Navigating to Analysis Result screen");
 
@@ -147,11 +147,11 @@ namespace MiraDex.UI.ViewModels
                     viewModel.Suggestions = _memoryStorage.Suggestions;
                     break;
                 }
-                case "EE":
+                case ScreenCode.SummaryScreen:
                     _logger.LogInformation("Navigating to Summary screen");
                     _router.GoTo<SummaryViewModel>().IsHaveATicket = IsHaveATicket;
                     break;
-                case "LL":
+                case ScreenCode.SendSuggestionScreen:
                     _logger.LogInformation("Navigating to Send Suggestion screen");
                     _router.GoTo<SendSuggestionViewModel>().IsHaveATicket = IsHaveATicket;
                     break;
@@ -563,7 +563,7 @@ namespace MiraDex.UI.ViewModels
         private void GoToSummary()
         {
             _logger.LogInformation("User clicked on Go to Summary button");
-            Navigate("EE");
+            Navigate(ScreenCode.SummaryScreen);
         }
 
         #endregion
@@ -624,12 +624,12 @@ namespace MiraDex.UI.ViewModels
                 if (!MiraDex.UI.Common.Constants.Confirm.IsYesAction)
                 {
                     _logger.LogInformation("User clicked on No Escalate button");
-                    Navigate("KK");
+                    Navigate(ScreenCode.UpdatingSupportCaseScreen);
                 }
                 else
                 {
                     _logger.LogInformation("User clicked on Escalate button");
-                    Navigate("LL");
+                    Navigate(ScreenCode.SendSuggestionScreen);
                 }
             }
             finally
@@ -820,7 +820,7 @@ namespace MiraDex.UI.ViewModels
                     dirInfo.Name,
                     size,
                     GetSizeLabel(size),
-                    "File folder",
+                    FileType.FileFolder,
                     item,
                     level,
                     true,
@@ -843,14 +843,14 @@ namespace MiraDex.UI.ViewModels
         {
             return extension switch
             {
-                ".log" => "Text Document",
-                ".txt" => "TXT File",
-                ".evtx" => "Event Log",
-                ".csv" => "ET.XIs.6",
-                ".xml" => "xmlfile",
-                ".nfo" => "System Information File",
-                ".json" => "JSON File",
-                ".bin" => "BIN File",
+                Extension.TextDocument => FileType.TextDocument,
+                Extension.TXTFile => FileType.TXTFile,
+                Extension.EventLog => FileType.EventLog,
+                Extension.CSV => FileType.CSV,
+                Extension.XML => FileType.XML,
+                Extension.SystemInformationFile => FileType.SystemInformationFile,
+                Extension.JSONFile => FileType.JSONFile,
+                Extension.BINFile => FileType.BINFile,
                 _ => extension
             };
         }

@@ -62,7 +62,7 @@ public partial class ViewFilesViewModel : ViewModelBase
                 Title = string.Empty,
                 NoTitle = LanguageUtils.GetLanguageResource("CancelButtonText"),
                 YesTitle = LanguageUtils.GetLanguageResource("ConfirmRemoveFileFolderYesTitle"),
-                Key = "REMOVE_FILE_FOLDER",
+                Key = Common.ConfirmKey.RemoveFileFolder,
                 IsDanger = true
             },
             new ConfirmModel
@@ -71,7 +71,7 @@ public partial class ViewFilesViewModel : ViewModelBase
                 Title = LanguageUtils.GetLanguageResource("ConfirmDiscardChangesTitle"),
                 NoTitle = LanguageUtils.GetLanguageResource("CancelButtonText"),
                 YesTitle = LanguageUtils.GetLanguageResource("ConfirmDiscardChangesYesTitle"),
-                Key = "DISCARD_CHANGES",
+                Key = Common.ConfirmKey.DiscardChanges,
                 IsDanger = true
             },
             new ConfirmModel
@@ -80,7 +80,7 @@ public partial class ViewFilesViewModel : ViewModelBase
                 Title = LanguageUtils.GetLanguageResource("ConfirmRestoreChangesTitle"),
                 NoTitle = LanguageUtils.GetLanguageResource("CancelButtonText"),
                 YesTitle = LanguageUtils.GetLanguageResource("ConfirmRestoreChangesYesTitle"),
-                Key = "RESTORE_CHANGES",
+                Key = Common.ConfirmKey.RestoreChanges,
                 IsDanger = false
             }
         ];
@@ -179,7 +179,7 @@ public partial class ViewFilesViewModel : ViewModelBase
                 new FolderAndFileCombineModel(dirInfo.Name, 
                     dirSize, 
                     GetSizeLabel(dirSize), 
-                    "File folder",
+                    Common.FileType.FileFolder,
                     item, 
                     level,
                     true, 
@@ -209,14 +209,14 @@ public partial class ViewFilesViewModel : ViewModelBase
     {
         return extension switch
         {
-            ".log" => "Text Document",
-            ".txt" => "TXT File",
-            ".json" => "JSON File",
-            ".evtx" => "Event Log",
-            ".csv" => "ET.XIs.6",
-            ".xml" => "xmlfile",
-            ".nfo" => "System Information File",
-            ".bin" => "BIN File",
+            Common.Extension.TextDocument => Common.FileType.TextDocument,
+            Common.Extension.TXTFile => Common.FileType.TXTFile,
+            Common.Extension.JSONFile => Common.FileType.JSONFile,
+            Common.Extension.EventLog => Common.FileType.EventLog,
+            Common.Extension.CSV => Common.FileType.CSV,
+            Common.Extension.XML => Common.FileType.XML,
+            Common.Extension.SystemInformationFile => Common.FileType.SystemInformationFile,
+            Common.Extension.BINFile => Common.FileType.BINFile,
             _ => extension
         };
     }
@@ -407,7 +407,7 @@ public partial class ViewFilesViewModel : ViewModelBase
 
         // The remove title carries the item name, so it is rebuilt each time from the current
         // selection.
-        if (key.Equals("REMOVE_FILE_FOLDER") && ItemSelected != null)
+        if (key.Equals(Common.ConfirmKey.RemoveFileFolder) && ItemSelected != null)
         {
             Common.Constants.Confirm.Title = string.Format(LanguageUtils.GetLanguageResource("ConfirmRemoveFileFolderTitle"),
                 ItemSelected.Name);

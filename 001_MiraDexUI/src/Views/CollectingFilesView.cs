@@ -110,7 +110,7 @@ namespace MiraDex.UI.Views
             {
                 // Cancel takes priority over the success and error results and leaves for "AA"
                 // without showing the error state.
-                _viewModel.NavigateCommand.Execute("AA");
+                _viewModel.NavigateCommand.Execute(Common.ScreenCode.HomeScreen);
                 return;
             }
             else if (_viewModel.IsCollectFileSuccess)
@@ -118,7 +118,7 @@ namespace MiraDex.UI.Views
                 // The folder log is saved in the background and navigation to "CC" does not wait
                 // for it to finish.
                 Task.Run(async () => { await _viewModel.SaveCollectedFolderStructureLogCommand.ExecuteAsync(null); });
-                _viewModel.NavigateCommand.Execute("CC");
+                _viewModel.NavigateCommand.Execute(Common.ScreenCode.CaseSelectionScreen);
             }
             else
             {

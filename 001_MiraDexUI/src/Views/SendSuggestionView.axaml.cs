@@ -7,6 +7,7 @@ using MiraDex.UI.Controls.TextBlock;
 using MiraDex.UI.Utils;
 using System.Threading.Tasks;
 
+using MiraDex.UI.Common;
 namespace MiraDex.UI.Views;
 
 public partial class SendSuggestionView : Avalonia.Controls.UserControl
@@ -101,7 +102,7 @@ public partial class SendSuggestionView : Avalonia.Controls.UserControl
         // submit or because the submit itself cleared it, and both cases take the "EE" route.
         if (!_viewModel.IsSending)
         {
-            _viewModel.NavigateCommand.Execute("EE");
+            _viewModel.NavigateCommand.Execute(ScreenCode.SummaryScreen);
 
             return;
         }
@@ -110,7 +111,7 @@ public partial class SendSuggestionView : Avalonia.Controls.UserControl
         // escalation.
         if (_viewModel.IsSendEscalate)
         {
-            _viewModel.NavigateCommand.Execute("KK");
+            _viewModel.NavigateCommand.Execute(ScreenCode.UpdatingSupportCaseScreen);
 
             return;
         }

@@ -7,6 +7,7 @@ using MiraDex.UI.Controls.DropZone;
 using MiraDex.UI.Controls.ScrollViewer;
 using MiraDex.UI.ViewModels;
 
+using MiraDex.UI.Common;
 namespace MiraDex.UI.Views
 {
     public partial class SummaryView : UserControl
@@ -44,13 +45,13 @@ namespace MiraDex.UI.Views
             }
             
             // An empty or null value shows as "—" so a label never sits above a blank line.
-            ZendeskTicketNumberTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.ZendeskTicketNumber) ? "—" : _viewModel.TicketDescription.ZendeskTicketNumber;
-            EmailTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.Email) ? "—" : _viewModel.TicketDescription.Email;
-            ProductTypeTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.ProductTypeLabel) ? "—" : _viewModel.TicketDescription.ProductTypeLabel;
-            SubjectTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.Subject) ? "—" : _viewModel.TicketDescription.Subject;
-            DescriptionTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.Description) ? "—" : _viewModel.TicketDescription.Description;
-            ExpectTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.Expect) ? "—" : _viewModel.TicketDescription.Expect;
-            StepsToReproduceTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.StepsToReproduce) ? "—" : _viewModel.TicketDescription.StepsToReproduce;
+            ZendeskTicketNumberTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.ZendeskTicketNumber) ? Punctuation.Dash : _viewModel.TicketDescription.ZendeskTicketNumber;
+            EmailTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.Email) ? Punctuation.Dash : _viewModel.TicketDescription.Email;
+            ProductTypeTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.ProductTypeLabel) ? Punctuation.Dash : _viewModel.TicketDescription.ProductTypeLabel;
+            SubjectTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.Subject) ? Punctuation.Dash : _viewModel.TicketDescription.Subject;
+            DescriptionTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.Description) ? Punctuation.Dash : _viewModel.TicketDescription.Description;
+            ExpectTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.Expect) ? Punctuation.Dash : _viewModel.TicketDescription.Expect;
+            StepsToReproduceTextBlock.Text = string.IsNullOrEmpty(_viewModel.TicketDescription.StepsToReproduce) ? Punctuation.Dash : _viewModel.TicketDescription.StepsToReproduce;
         }
 
         private void SetFlagDisplayFiles()
@@ -71,7 +72,7 @@ namespace MiraDex.UI.Views
             {
                 return;
             }
-            viewModel.NavigateCommand.Execute("DD");
+            viewModel.NavigateCommand.Execute(ScreenCode.TicketDescriptionScreen);
         }
 
         private async void ManageButton_OnClick(object? sender, RoutedEventArgs e)
@@ -93,7 +94,7 @@ namespace MiraDex.UI.Views
             // The selected file is stored before the confirm dialog opens, so the dialog knows
             // which item to remove.
             _viewModel.CurrentSelectedFile = item;
-            _viewModel.ShowConfirmDialogCommand.Execute("REMOVE_FILE_FOLDER");
+            _viewModel.ShowConfirmDialogCommand.Execute(ConfirmKey.RemoveFileFolder);
         }
         
         /// <summary>

@@ -14,6 +14,7 @@ using Avalonia;
 using Avalonia.Controls.Primitives;
 using Avalonia.Layout;
 
+using MiraDex.UI.Common;
 namespace MiraDex.UI.Views;
 
 public partial class TicketDescriptionView : UserControl
@@ -141,7 +142,7 @@ public partial class TicketDescriptionView : UserControl
         object? sender,
         RoutedEventArgs e)
     {
-        _viewModel?.NavigateCommand.Execute("EE");
+        _viewModel?.NavigateCommand.Execute(ScreenCode.SummaryScreen);
     }
 
     private void GetAttachmentsOfFormData()

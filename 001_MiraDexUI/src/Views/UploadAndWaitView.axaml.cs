@@ -8,6 +8,7 @@ using MiraDex.UI.Controls.TextBlock;
 using MiraDex.UI.Utils;
 using MiraDex.UI.ViewModels;
 
+using MiraDex.UI.Common;
 namespace MiraDex.UI.Views
 {
     public partial class UploadAndWaitView : UserControl
@@ -49,7 +50,7 @@ namespace MiraDex.UI.Views
             // back instead of showing its error.
             if (_viewModel.IsCancelled)
             {
-                _viewModel.NavigateCommand.Execute("EE");
+                _viewModel.NavigateCommand.Execute(ScreenCode.SummaryScreen);
                 return;
             }
 
@@ -78,7 +79,7 @@ namespace MiraDex.UI.Views
 
             if (_viewModel.IsCancelled)
             {
-                _viewModel.NavigateCommand.Execute("EE");
+                _viewModel.NavigateCommand.Execute(ScreenCode.SummaryScreen);
                 return;
             }
 
@@ -105,7 +106,7 @@ namespace MiraDex.UI.Views
 
             if (_viewModel.IsCancelled)
             {
-                _viewModel.NavigateCommand.Execute("EE");
+                _viewModel.NavigateCommand.Execute(ScreenCode.SummaryScreen);
                 return;
             }
 
@@ -125,7 +126,7 @@ namespace MiraDex.UI.Views
             }
 
             _viewModel.StopTimerCommand.Execute(null);
-            _viewModel.NavigateCommand.Execute("II");
+            _viewModel.NavigateCommand.Execute(ScreenCode.AnalysisResultScreen);
         }
     }
 }

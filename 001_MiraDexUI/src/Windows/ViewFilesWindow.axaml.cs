@@ -8,6 +8,7 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Styling;
 using MiraDex.UI.ViewModels;
 
+using MiraDex.UI.Common;
 namespace MiraDex.UI.Windows;
 
 /// <summary>
@@ -38,16 +39,16 @@ public partial class ViewFilesWindow : Window
         // key does nothing.
         switch (Common.Constants.Confirm?.Key)
         {
-            case "DISCARD_CHANGES":
+            case ConfirmKey.DiscardChanges:
                 Common.Constants.IsNoDeteledFileFolder = true;
                 Close();
                 break;
-            case "RESTORE_CHANGES":
+            case ConfirmKey.RestoreChanges:
                 // Fire-and-forget: the reload runs without being awaited, so the dialog keeps
                 // responding while the list is rebuilt.
                 _ = _viewModel.InitializeDataCommand.ExecuteAsync(null);
                 break;
-            case "REMOVE_FILE_FOLDER":
+            case ConfirmKey.RemoveFileFolder:
                 _viewModel.DeleteFolderOrFileCommand.Execute(null);
                 break;
         }
@@ -98,7 +99,7 @@ public partial class ViewFilesWindow : Window
     private void RestoreButton_OnClick(object? sender, RoutedEventArgs e)
     {
         if (_viewModel is null) return;
-        _viewModel?.ShowConfirmDialogCommand.Execute("RESTORE_CHANGES");
+        _viewModel?.ShowConfirmDialogCommand.Execute(ConfirmKey.RestoreChanges);
     }
 
     private void SaveChangesButton_OnClick(object? sender, RoutedEventArgs e)
@@ -113,7 +114,7 @@ public partial class ViewFilesWindow : Window
         // Unsaved deletions require confirmation before closing; otherwise the window closes
         // straight away with the same flag set as a confirmed discard.
         if (_viewModel.IsDeleted)
-            _viewModel?.ShowConfirmDialogCommand.Execute("DISCARD_CHANGES");
+            _viewModel?.ShowConfirmDialogCommand.Execute(ConfirmKey.DiscardChanges);
         else
         {
             Common.Constants.IsNoDeteledFileFolder = true;
@@ -124,7 +125,7 @@ public partial class ViewFilesWindow : Window
     private void DeleteItemPanel_Tapped(object? sender, Avalonia.Input.TappedEventArgs e)
     {
         if (_viewModel is null) return;
-        _viewModel?.ShowConfirmDialogCommand.Execute("REMOVE_FILE_FOLDER");
+        _viewModel?.ShowConfirmDialogCommand.Execute(ConfirmKey.RemoveFileFolder);
     }
 
     private void BrowseButton_OnClick(object? sender, RoutedEventArgs e)
