@@ -147,7 +147,7 @@ internal sealed class StudioLogParser : LogParserBase
 
         // Group 2 is the text inside the parentheses before ", PID". Group 1 is the name before
         // the parentheses, and it is not used.
-        var deviceName = FindMsg(@"Created video device: (.+?) \((.+?), PID (\d+), Serial\s*(\S*)\)").Match?.Groups[2].Value;
+        var deviceType = FindMsg(@"Created video device: (.+?) \((.+?), PID (\d+), Serial\s*(\S*)\)").Match?.Groups[2].Value;
 
         var obvotoDeviceLine = SystemField("Obvoto device");
         // The VID/PID pair is read from the system-info device line, not from the created-device
@@ -209,7 +209,7 @@ internal sealed class StudioLogParser : LogParserBase
         cw("  CAPTURE DEVICE");
         cw(new string('=', W));
         cw($"  Device:           {fullDeviceNameFromSysinfo}");
-        cw($"  Type:             {deviceName}");
+        cw($"  Type:             {deviceType}");
         cw($"  VID/PID:          {vid} / {pid}");
         // Only a PCI vendor/device string is recognised here. Any other connection type prints
         // UNKNOWN.
@@ -652,8 +652,8 @@ internal sealed class StudioLogParser : LogParserBase
         }
         cw();
 
-        var objectId = new List<string>();
-        var seenObject = new HashSet<string>();
+        var filteredVideoDevices = new List<string>();
+        var seenFilteredDevices = new HashSet<string>();
         foreach (LogRecord r in Records)
         {
             Match m = Regex.Match(r.Message, @"Filtering unsupported VideoCapture device: (.+)$");
@@ -664,12 +664,12 @@ internal sealed class StudioLogParser : LogParserBase
 
             var name = m.Groups[1].Value.Trim();
             // The same first-seen de-duplication applies to filtered video devices.
-            if (!seenObject.Add(name))
+            if (!seenFilteredDevices.Add(name))
             {
                 continue;
             }
 
-            objectId.Add(name);
+            filteredVideoDevices.Add(name);
         }
 
         var unsupportedEntries = new List<(string Vid, string Pid, string Bcd)>();
@@ -691,7 +691,7 @@ internal sealed class StudioLogParser : LogParserBase
         cw(new string('=', W));
         cw("  UNSUPPORTED / FILTERED DEVICES");
         cw(new string('=', W));
-        foreach (var v in objectId)
+        foreach (var v in filteredVideoDevices)
         {
             cw($"  - {v}");
         }
@@ -753,13 +753,8 @@ internal sealed class StudioLogParser : LogParserBase
         // it.
         var unhandledMarkerFound = Records.Any(r =>
             Regex.IsMatch(r.FullText, @"\bUnhandled\b|\bFatal\b|UnhandledException"));
-        (Match match, LogRecord record) appShutdown =
-            FindMsg(@"^App shutdown completed$");
-        Match appShutdownMatch = appShutdown.match;
-        LogRecord appShutdownRecord = appShutdown.record;
-        (Match match, LogRecord record) processExited = FindMsg(@"^Process has exited$");
-        Match processExitedMatch = processExited.match;
-        LogRecord processExitedRecord = processExited.record;
+        var (appShutdownMatch, appShutdownRecord) = FindMsg(@"^App shutdown completed$");
+        var (processExitedMatch, processExitedRecord) = FindMsg(@"^Process has exited$");
 
         cw(new string('=', W));
         cw("  SHUTDOWN");

@@ -340,25 +340,25 @@ internal sealed class WaveLink3LogParser : LogParserBase
                         var distinctPidCount = pidSet.Count;
                         // PIDs with no "Restored routing" line have no process name and are
                         // dropped here, though still counted in distinctPidCount.
-                        var sortedPids = pidSet.Select(p => pidToProcess.GetValueOrDefault(p))
+                        var processNames = pidSet.Select(p => pidToProcess.GetValueOrDefault(p))
                                                .Where(n => n != null)
                                                .Distinct()
                                                .OrderBy(n => n)
                                                .ToList();
-                        if (sortedPids.Count > 0)
+                        if (processNames.Count > 0)
                         {
-                            var pidPart = string.Join(", ", sortedPids);
+                            var processNameList = string.Join(", ", processNames);
                             if (distinctPidCount > 1)
                             {
-                                Ln($"    - {ep} endpoint: {c} entries / {distinctPidCount} process IDs ({pidPart})");
+                                Ln($"    - {ep} endpoint: {c} entries / {distinctPidCount} process IDs ({processNameList})");
                             }
                             else
                             {
                                 // Reached only with exactly one PID, which has a known process
-                                // name because sortedPids is non-empty.
+                                // name because processNames is non-empty.
                                 var onlyPid = pidSet.First();
                                 Ln($"    - {ep} endpoint:");
-                                Ln($"        {pidPart} PID {onlyPid}: {c} entries");
+                                Ln($"        {processNameList} PID {onlyPid}: {c} entries");
                             }
                         }
                         else
