@@ -27,8 +27,8 @@ public static class LanguageUtils
 
     public static void ChangeLanguage(IsoLanguageCode isoLanguageCode)
     {
-        var inEnum = isoLanguageCode.ToEnumMember();
-        var languagePath = $"avares://MiraDex.UI/Assets/Languages/{inEnum}.axaml";
+        var languageCode = isoLanguageCode.ToEnumMember();
+        var languagePath = $"avares://MiraDex.UI/Assets/Languages/{languageCode}.axaml";
         var languageResource = new ResourceInclude(new Uri(languagePath, UriKind.Absolute))
         {
             Source = new Uri(languagePath, UriKind.Absolute)

@@ -255,7 +255,7 @@ public partial class CollectingFilesViewModel : ViewModelBase
                     , CollectStateEnum.PerformanceLog
                 });
 
-            var listItem = new List<CollectStateEnum>
+            var systemLogStates = new List<CollectStateEnum>
             {
                 CollectStateEnum.AppEventLog
                 , CollectStateEnum.SystemEventLog
@@ -263,10 +263,10 @@ public partial class CollectingFilesViewModel : ViewModelBase
 
             if (IsBsodDumpsChecked)
             {
-                listItem.Add(CollectStateEnum.Minidump);
+                systemLogStates.Add(CollectStateEnum.Minidump);
             }
 
-            output.Add(key: CollectGroupEnum.SystemLogData, listItem);
+            output.Add(key: CollectGroupEnum.SystemLogData, systemLogStates);
 
             output.Add(key: CollectGroupEnum.InstallationLogs,
                 new List<CollectStateEnum>

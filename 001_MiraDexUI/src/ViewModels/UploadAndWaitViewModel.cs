@@ -271,12 +271,12 @@ namespace MiraDex.UI.ViewModels
             var attachmentsZipFilePath =
                 _memoryStorage.CurrentWorkingTempDirectory?.AttachmentsZipFilePath ?? string.Empty;
 
-            var directoryGetFiles = Constants.IsWindows
+            var attachmentFiles = Constants.IsWindows
                 ? await _reporterMessageClient.HubServerWindows.DirectoryGetFiles(attachmentsDirectoryPath)
                 : await _reporterMessageClient.HubServerMac.DirectoryGetFiles(attachmentsDirectoryPath);
             // Files are listed before zipping so that a failed zip of an empty folder is
             // tolerated: there is simply nothing to attach.
-            var isEmptyAttachmentDirectory = directoryGetFiles.Length == 0;
+            var isEmptyAttachmentDirectory = attachmentFiles.Length == 0;
             var zipAttachmentsResult = Constants.IsWindows
                 ? await _reporterMessageClient.HubServerWindows
                     .ZipDirectory(attachmentsDirectoryPath, attachmentsZipFilePath)
@@ -316,7 +316,7 @@ namespace MiraDex.UI.ViewModels
 
             _logger.LogDebug("Getting upload url");
 
-            var getUploadUrl = Constants.IsWindows
+            var getUploadUrlResult = Constants.IsWindows
                 ? await _reporterMessageClient.HubServerWindows.GetUploadUrl(_memoryStorage.GetUploadUrlRequest)
                 : await _reporterMessageClient.HubServerMac.GetUploadUrl(_memoryStorage.GetUploadUrlRequest);
 
@@ -328,18 +328,18 @@ namespace MiraDex.UI.ViewModels
 
             // A success status with a null result is also treated as failure, and the old response
             // is cleared so the upload step refuses to run.
-            if (getUploadUrl.Status != ObvotoHubResponseStatusEnum.Success || getUploadUrl.Result == null)
+            if (getUploadUrlResult.Status != ObvotoHubResponseStatusEnum.Success || getUploadUrlResult.Result == null)
             {
                 _logger.LogInformation("Failed to get upload url, status: {status}, result: {@result}",
-                    getUploadUrl.Status, getUploadUrl.Result);
+                    getUploadUrlResult.Status, getUploadUrlResult.Result);
                 IsPreparingSuccess = false;
                 GetUploadUrlResponse = null;
-                PreparingErrorCode = getUploadUrl.ErrorCode;
+                PreparingErrorCode = getUploadUrlResult.ErrorCode;
                 return;
             }
 
-            GetUploadUrlResponse = getUploadUrl.Result;
-            _memoryStorage.GetUploadUrlRequest.TimestampId = getUploadUrl.Result.TimestampId;
+            GetUploadUrlResponse = getUploadUrlResult.Result;
+            _memoryStorage.GetUploadUrlRequest.TimestampId = getUploadUrlResult.Result.TimestampId;
             IsPreparingSuccess = true;
         }
 
@@ -381,12 +381,12 @@ namespace MiraDex.UI.ViewModels
             _logger.LogDebug("Uploading files to analyzer");
             // The attachments zip path is passed only when zipping succeeded. Otherwise an empty
             // path tells the hub to send the support info alone.
-            var uploadFilesToAnalyzer = Constants.IsWindows
+            var uploadFilesToAnalyzerResult = Constants.IsWindows
                 ? await _reporterMessageClient.HubServerWindows.UploadFilesToAnalyzer(supportInfoZipFilePath,
                     GetUploadUrlResponse, IsZipAttachmentsSuccess ? attachmentsZipFilePath : string.Empty)
                 : await _reporterMessageClient.HubServerMac.UploadFilesToAnalyzer(supportInfoZipFilePath,
                     GetUploadUrlResponse, IsZipAttachmentsSuccess ? attachmentsZipFilePath : string.Empty);
-            var isUploadFilesToAnalyzerSuccess = uploadFilesToAnalyzer.Result;
+            var isUploadFilesToAnalyzerSuccess = uploadFilesToAnalyzerResult.Result;
             if (IsCancelled)
             {
                 _logger.LogInformation("Uploading files to analyzer was cancelled");
@@ -395,14 +395,14 @@ namespace MiraDex.UI.ViewModels
 
             // The hub can report a non-failed status while the boolean result is false, so both
             // are checked.
-            if (uploadFilesToAnalyzer.Status == ObvotoHubResponseStatusEnum.Failed ||
+            if (uploadFilesToAnalyzerResult.Status == ObvotoHubResponseStatusEnum.Failed ||
                 !isUploadFilesToAnalyzerSuccess)
             {
                 _logger.LogInformation(
                     "Failed to upload files to analyzer, isUploadFilesToAnalyzerSuccess: {isUploadFilesToAnalyzerSuccess}",
                     isUploadFilesToAnalyzerSuccess);
                 IsSendingSuccess = false;
-                UploadFilesToAnalyzerErrorCode = uploadFilesToAnalyzer.ErrorCode;
+                UploadFilesToAnalyzerErrorCode = uploadFilesToAnalyzerResult.ErrorCode;
                 return;
             }
 
@@ -434,7 +434,7 @@ namespace MiraDex.UI.ViewModels
 
             GetAnalysisSuggestionErrorCode = null;
             
-            var getAnalysisResult = Constants.IsWindows
+            var getAnalysisSuggestionResult = Constants.IsWindows
                 ? await _reporterMessageClient.HubServerWindows.GetAnalysisSuggestion(_memoryStorage.GetUploadUrlRequest)
                 : await _reporterMessageClient.HubServerMac.GetAnalysisSuggestion(_memoryStorage.GetUploadUrlRequest);
 
@@ -446,21 +446,21 @@ namespace MiraDex.UI.ViewModels
 
             // An empty suggestion list counts as failure. A null IssuesAndSolutions makes the
             // Count comparison false, so it passes this check and becomes an empty list below.
-            if (getAnalysisResult.Status != ObvotoHubResponseStatusEnum.Success ||
-                getAnalysisResult.Result == null || getAnalysisResult.Result.IssuesAndSolutions?.Count <= 0)
+            if (getAnalysisSuggestionResult.Status != ObvotoHubResponseStatusEnum.Success ||
+                getAnalysisSuggestionResult.Result == null || getAnalysisSuggestionResult.Result.IssuesAndSolutions?.Count <= 0)
             {
                 // Suggestions are reset so the result screen never shows suggestions from an
                 // earlier run.
                 _memoryStorage.Suggestions = [];
                 _logger.LogInformation("Failed to get analysis suggestion, status: {status}, result: {@result}",
-                    getAnalysisResult.Status, getAnalysisResult.Result);
+                    getAnalysisSuggestionResult.Status, getAnalysisSuggestionResult.Result);
                 IsAnalyzingSuccess = false;
-                GetAnalysisSuggestionErrorCode = getAnalysisResult.ErrorCode;
+                GetAnalysisSuggestionErrorCode = getAnalysisSuggestionResult.ErrorCode;
                 return;
             }
 
-            _logger.LogDebug("Analysis suggestions: {@suggestions}", getAnalysisResult.Result.IssuesAndSolutions);
-            var suggestions = (getAnalysisResult.Result.IssuesAndSolutions ?? [])
+            _logger.LogDebug("Analysis suggestions: {@suggestions}", getAnalysisSuggestionResult.Result.IssuesAndSolutions);
+            var suggestions = (getAnalysisSuggestionResult.Result.IssuesAndSolutions ?? [])
                 .Select(suggestion => new SuggestionModel { Suggestion = suggestion })
                 .ToList();
 

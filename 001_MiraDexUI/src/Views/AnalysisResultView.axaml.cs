@@ -111,14 +111,14 @@ public partial class AnalysisResultView : UserControl
             return result;
         }
 
-        var children = new List<ContentSuggestion>();
+        var links = new List<ContentSuggestion>();
         
         foreach (Match match in matches)
         {
             var title = match.Groups["title"].Value;
             var url = match.Groups["url"].Value;
 
-            children.Add(new ContentSuggestion
+            links.Add(new ContentSuggestion
             {
                 Content = title,
                 Link = url,
@@ -126,18 +126,18 @@ public partial class AnalysisResultView : UserControl
             });
         }
 
-        if (children.Count == 0)
+        if (links.Count == 0)
         {
             return [];
         }
         
         var startIndex = 0;
         
-        for (var i = 0; i < children.Count; i++)
+        for (var i = 0; i < links.Count; i++)
         {
             // The exact markup is searched from the end of the previous link, so a repeated link
             // resolves to its own occurrence.
-            var linkIndex = suggestion.IndexOf($"[{children[i].Content}]({children[i].Link})", startIndex);
+            var linkIndex = suggestion.IndexOf($"[{links[i].Content}]({links[i].Link})", startIndex);
 
             if (startIndex != linkIndex)
             {
@@ -151,16 +151,16 @@ public partial class AnalysisResultView : UserControl
             
             result.Add(new ContentSuggestion
             {
-                Content = children[i].Content,
-                Link = children[i].Link,
+                Content = links[i].Content,
+                Link = links[i].Link,
                 IsLink = true
             });
             
-            startIndex = linkIndex + $"[{children[i].Content}]({children[i].Link})".Length;
+            startIndex = linkIndex + $"[{links[i].Content}]({links[i].Link})".Length;
             
             // Trailing text after the last link is added only once, on the final iteration; text
             // between links is handled by the gap check above.
-            if (i != children.Count - 1) continue;
+            if (i != links.Count - 1) continue;
 
             if (suggestion[startIndex..].Length > 0)
             {
