@@ -835,6 +835,8 @@ public class ReporterMessageHubMac : Hub<IReporterMessageHubClient>, IReporterMe
 		}
 		
 		await cancellationTokenSource.CancelAsync().ConfigureAwait(false);
+		// The runs in progress keep the cancelled source; a later run gets a fresh one, even when nothing was running.
+		ObvotoHubConnection.ConnectionDictionary.TryUpdate(connectionId, new CancellationTokenSource(), cancellationTokenSource);
 	}
 
 	#region D A N C E

@@ -548,6 +548,8 @@ public class ReporterMessageHubWindows(
                 return;
             
             await cancellationTokenSource.CancelAsync().ConfigureAwait(false);
+            // The runs in progress keep the cancelled source; a later run gets a fresh one, even when nothing was running.
+            ObvotoHubConnection.ConnectionDictionary.TryUpdate(connectionId, new CancellationTokenSource(), cancellationTokenSource);
         }
         
         public async Task<bool> DeleteFile(string path)

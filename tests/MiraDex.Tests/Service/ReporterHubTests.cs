@@ -154,5 +154,9 @@ public class ReporterHubTests(ServiceFixture service)
 
         var response = await waiting.WaitAsync(TimeSpan.FromSeconds(30));
         Assert.Equal(ObvotoHubResponseStatusEnum.Cancelled, response.Status);
+
+        // A cancel that comes after the run has ended, with nothing running, cancels no later call.
+        await service.Hub.CancelCurrentTask();
+        Assert.Equal(ObvotoHubResponseStatusEnum.Success, (await service.Hub.GetVersions()).Status);
     }
 }
