@@ -27,7 +27,7 @@ namespace MiraDex.Tests.UI;
 /// service and the support stand-in (jobs 2-9 of the desktop app).
 /// </summary>
 [Collection(ServiceTestCollection.Name)]
-public class FlowTests(ServiceFixture service)
+public class FlowTests(ServiceFixture service) : UiTest
 {
     private static T Get<T>() where T : notnull => UiTestApp.Provider.GetRequiredService<T>();
 

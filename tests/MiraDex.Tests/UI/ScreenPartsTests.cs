@@ -25,7 +25,7 @@ namespace MiraDex.Tests.UI;
 /// their code looks up are there and do their work.
 /// </summary>
 [Collection(ServiceTestCollection.Name)]
-public class ScreenPartsTests
+public class ScreenPartsTests : UiTest
 {
     private static T Get<T>() where T : notnull => UiTestApp.Provider.GetRequiredService<T>();
 
@@ -47,7 +47,10 @@ public class ScreenPartsTests
         var viewModel = router.GoTo<CollectingFilesViewModel>();
         var progress = Open(viewModel).GetVisualDescendants().OfType<ObvotoParallelProgress>().Single();
 
-        for (var i = 0; i < 300 && router.CurrentViewModel is not CaseSelectionViewModel; i++)
+        // The client hands the hub's progress reports to the screen apart from the call's answer, so
+        // the last of them may show after the screen has moved on.
+        var progressText = Part<ObvotoTextBlock>(progress, "PART_ProgressText");
+        for (var i = 0; i < 300 && (router.CurrentViewModel is not CaseSelectionViewModel || progressText.Text != "100%"); i++)
         {
             Dispatcher.UIThread.RunJobs();
             await Task.Delay(100);
@@ -56,10 +59,9 @@ public class ScreenPartsTests
         Assert.IsType<CaseSelectionViewModel>(router.CurrentViewModel);
         var groups = viewModel.DictionaryGroupState.Count;
         Assert.Equal(groups, Part<StackPanel>(progress, "PART_Container").GetVisualDescendants().OfType<ObvotoProgressRing>().Count());
-        Assert.Equal("100%", Part<ObvotoTextBlock>(progress, "PART_ProgressText").Text);
+        Assert.Equal("100%", progressText.Text);
         Assert.Equal($"{groups} of {groups} tasks completed", Part<ObvotoTextBlock>(progress, "PART_TasksText").Text);
         Assert.Equal(100, Part<ObvotoProgressBar>(progress, "PART_ProgressBar").Value);
-        router.GoTo<HomeScreenViewModel>(); // the app's start screen again, for the tests that open the main window
     }
 
     [AvaloniaFact]
