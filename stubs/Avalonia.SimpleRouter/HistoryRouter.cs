@@ -1,5 +1,5 @@
 // Stand-in for the Avalonia.SimpleRouter package (not served here): only HistoryRouter<T> with the
-// members 001_MiraDexUI calls (constructor, CurrentViewModelChanged, GoTo<T>).
+// members src/MiraDex.UI calls (constructor, CurrentViewModelChanged, GoTo<T>).
 namespace Avalonia.SimpleRouter;
 
 /// <summary>Navigates between view models built by a factory and announces each new current one.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the Jot package (not served here): Tracker, Configure<T>().Property(...), Track,
-// Persist and Store.ClearAll, the members 001_MiraDexUI calls. Tracked properties are kept as JSON
+// Persist and Store.ClearAll, the members src/MiraDex.UI calls. Tracked properties are kept as JSON
 // through an IStore (JsonFileStore writes one file per tracked type).
 using System.Linq.Expressions;
 using System.Reflection;

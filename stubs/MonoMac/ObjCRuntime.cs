@@ -1,6 +1,6 @@
-// Stand-in for MonoMac (not served here): the members 007_MiraDexPluginsCollectorMacCataly calls, doing
+// Stand-in for MonoMac (not served here): the members src/MiraDex.Plugins.Collector.MacCatalyst calls, doing
 // the work on Linux from the file system. This file: MonoMac.ObjCRuntime, handles for objects and
-// selectors and the one message send 007 makes (fileAttributesAtPath:traverseLink:).
+// selectors and the one message send it makes (fileAttributesAtPath:traverseLink:).
 using System.Collections.Concurrent;
 using MonoMac.Foundation;
 

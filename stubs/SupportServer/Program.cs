@@ -1,6 +1,6 @@
 // Stand-in for the maker's support-reporter API (get-uploadurl, the upload target, get-status,
 // escalate, worked suggestions) and its update server (version check JSON, installer download),
-// so MiraDex can be run and tested against this machine. Protocol as 013 S3Bucket and the
+// so MiraDex can be run and tested against this machine. Protocol as S3Bucket (src/MiraDex.Plugins.Aws) and the
 // CheckUpdate/DownloadInstaller use cases speak it. It keeps what it receives in a data folder and
 // answers from that; the "analysis" lists the entries of the uploaded zips.
 // Start: dotnet run --project stubs/SupportServer -- --urls http://127.0.0.1:5080 --version 1.2.3.4 --installers <folder> [--data <folder>]
