@@ -23,12 +23,15 @@ public class SpawnProcess : ISpawnProcess
         process.StartInfo.RedirectStandardOutput = true;
         process.StartInfo.RedirectStandardError = true;
 
+        // Processes already running before the command starts are not its own, so a cancellation
+        // leaves them alone.
+        var processIdsBeforeStart = Process.GetProcesses().Select(x => x.Id).ToHashSet();
         process.Start();
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
 
         // On cancellation the shell tree is killed, then every process named after the last path
-        // segment of the first word, even ones this call did not start.
+        // segment of the first word that has started since, even ones this call did not start.
         cancellationToken.Register(() =>
         {
             process.Kill(true);
@@ -40,7 +43,7 @@ public class SpawnProcess : ISpawnProcess
                 return;
             }
 
-            foreach (var matchingProcess in Process.GetProcessesByName(command))
+            foreach (var matchingProcess in Process.GetProcessesByName(command).Where(x => !processIdsBeforeStart.Contains(x.Id)))
             {
                 matchingProcess.Kill(true);
             }
@@ -60,6 +63,7 @@ public class SpawnProcess : ISpawnProcess
         process.StartInfo.RedirectStandardOutput = true;
         process.StartInfo.RedirectStandardError = true;
 
+        var processIdsBeforeStart = Process.GetProcesses().Select(x => x.Id).ToHashSet();
         process.Start();
         process.BeginErrorReadLine();
 
@@ -76,7 +80,7 @@ public class SpawnProcess : ISpawnProcess
                 return;
             }
 
-            foreach (var matchingProcess in Process.GetProcessesByName(command))
+            foreach (var matchingProcess in Process.GetProcessesByName(command).Where(x => !processIdsBeforeStart.Contains(x.Id)))
             {
                 matchingProcess.Kill(true);
             }

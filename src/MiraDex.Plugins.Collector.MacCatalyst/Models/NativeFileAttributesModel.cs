@@ -13,7 +13,7 @@ public record NativeFileAttributesModel
 {
     readonly int fileOwnerAccountId;
     readonly int fileExtensionHidden;
-    readonly int fileSize;
+    readonly long fileSize;
     readonly int fileGroupOwnerAccountId;
     readonly DateTime fileCreationDate;
     readonly string fileOwnerAccountName;
@@ -49,8 +49,7 @@ public record NativeFileAttributesModel
         // real ID of 0.
         this.fileOwnerAccountId = int.TryParse(GetDictionaryValue(dictionary, "NSFileOwnerAccountID"), out var fileOwnerAccountId) ? fileOwnerAccountId : 0;
         this.fileExtensionHidden = int.TryParse(GetDictionaryValue(dictionary, "NSFileExtensionHidden"), out var fileExtensionHidden) ? fileExtensionHidden : 0;
-        // A size above int.MaxValue fails to parse and is stored as 0.
-        this.fileSize = int.TryParse(GetDictionaryValue(dictionary, "NSFileSize"), out var fileSize) ? fileSize : 0;
+        this.fileSize = long.TryParse(GetDictionaryValue(dictionary, "NSFileSize"), out var fileSize) ? fileSize : 0;
         this.fileGroupOwnerAccountId = int.TryParse(GetDictionaryValue(dictionary, "NSFileGroupOwnerAccountID"), out var fileGroupOwnerAccountId) ? fileGroupOwnerAccountId : 0;
         // DateTime.TryParse uses the current culture, so the stored text must be readable in that
         // culture. On failure the date is DateTime.MinValue.
@@ -69,7 +68,7 @@ public record NativeFileAttributesModel
 
     public int FileExtensionHidden => fileExtensionHidden;
 
-    public int FileSize => fileSize;
+    public long FileSize => fileSize;
 
     public int FileGroupOwnerAccountId => fileGroupOwnerAccountId;
 

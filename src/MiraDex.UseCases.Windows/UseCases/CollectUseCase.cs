@@ -214,9 +214,10 @@ public class CollectUseCase : ICollectUseCase
 
         var completedUseCaseCount = 0;
         // SaveLogsInZipFile is left out here because it must run only after every collector has
-        // finished writing.
+        // finished writing. Summaries are taken last (the order is otherwise kept), so every log
+        // they wait on has been handed a slot before any summary takes one.
         await Parallel.ForEachAsync(
-            listUseCaseNeedToCollect.Where(x => x != CollectStateEnum.ZipFiles),
+            listUseCaseNeedToCollect.Where(x => x != CollectStateEnum.ZipFiles).OrderBy(summaryDependencies.ContainsKey),
             parallelOptions,
             async (state, currentCancellationToken) =>
             {
@@ -227,7 +228,7 @@ public class CollectUseCase : ICollectUseCase
                     && completionSignals.TryGetValue(dependency, out var signal))
                 {
                     // While a summary waits it holds one of the ProcessorCount slots, so on a
-                    // machine with few cores a waiting summary can delay other collectors.
+                    // machine with few cores a waiting summary can delay the summaries after it.
                     await signal.Task.WaitAsync(currentCancellationToken).ConfigureAwait(false);
                 }
 

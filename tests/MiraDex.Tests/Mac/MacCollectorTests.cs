@@ -1,6 +1,8 @@
+using System.Diagnostics;
 using System.IO.Compression;
 using MiraDex.Core;
 using MiraDex.Core.UseCases;
+using MiraDex.Plugins.Collector.MacCatalyst;
 using MiraDex.UseCases.MacCatalyst.UseCases.CameraHub;
 using Xunit;
 
@@ -101,14 +103,28 @@ public class MacCollectorTests(MacHome home)
     [Fact]
     public async Task GameCaptureHdLibraryPermissions_ListsModeGroupOwnerSizeAndPath()
     {
-        var output = await CollectOne(CollectStateEnum.GameCaptureHdLibraryPermissions);
-
-        var lines = File.ReadAllLines(Path.Combine(output, "GameCaptureLibraryPermissions.txt"));
         var library = Path.Combine(home.Home, GameLibrary);
-        Assert.All(new[] { "Clip1", "Clip1/video.mp4", "Clip1/info.json", ".DS_Store" }.Select(x => Path.Combine(library, x)),
-            x => Assert.Contains(MacHome.Stat(x) + "\t\t\t" + x, lines));
-        Assert.Contains(lines, x => x.EndsWith(Path.Combine(library, "Linked.mp4") + " (alias)"));
-        Assert.Equal(5, lines.Length);
+        // A recording of 2 GiB or more, sparse here, keeps its size.
+        var large = Path.Combine(library, "Large.mp4");
+        using (var file = File.Create(large))
+        {
+            file.SetLength(1L << 31);
+        }
+
+        try
+        {
+            var output = await CollectOne(CollectStateEnum.GameCaptureHdLibraryPermissions);
+
+            var lines = File.ReadAllLines(Path.Combine(output, "GameCaptureLibraryPermissions.txt"));
+            Assert.All(new[] { "Clip1", "Clip1/video.mp4", "Clip1/info.json", ".DS_Store", "Large.mp4" }.Select(x => Path.Combine(library, x)),
+                x => Assert.Contains(MacHome.Stat(x) + "\t\t\t" + x, lines));
+            Assert.Contains(lines, x => x.EndsWith(Path.Combine(library, "Linked.mp4") + " (alias)"));
+            Assert.Equal(6, lines.Length);
+        }
+        finally
+        {
+            File.Delete(large);
+        }
     }
 
     [Fact]
@@ -144,6 +160,30 @@ public class MacCollectorTests(MacHome home)
         // The header keeps the full path here: the code strips only a /Users/<name> home.
         var plist = Path.Combine(home.Home, "Library/LaunchAgents/com.obvoto.agent.plist");
         Assert.Equal([plist, "\t<plist>", "\t<dict/>", "\t</plist>"], File.ReadAllLines(Path.Combine(output, "LaunchItems.log")));
+    }
+
+    [Fact]
+    public async Task SpawnProcess_Cancelled_StopsItsCommandAndNoOtherOfTheSameName()
+    {
+        using var other = Process.Start("tail", ["-f", "/dev/null"]);
+        try
+        {
+            var spawnProcess = new SpawnProcess();
+            using var cancellation = new CancellationTokenSource();
+            var running = new[] { spawnProcess.ExecuteBash("tail -f /dev/null", cancellation.Token), spawnProcess.ExecuteBashReturnOutput("tail -f /dev/null", cancellation.Token) };
+            cancellation.Cancel();
+
+            foreach (var task in running)
+            {
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => task);
+            }
+
+            Assert.False(other.HasExited);
+        }
+        finally
+        {
+            other.Kill();
+        }
     }
 
     [Fact]

@@ -132,6 +132,13 @@ public class AppDataCollectTests
         Assert.True(File.Exists(temp.SupportInfoZipFilePath));
         Assert.Equal([33, 66, 100], reports.Select(x => x.PercentageComplete).Order());
         Assert.Equal(CollectStateEnum.ZipFiles, reports[^1].AdditionContent);
+
+        // Three summaries listed before their logs, which on a machine of up to three processors
+        // (two in CI) would take every slot, still leave one for the logs they wait on.
+        var summariesFirst = await scope.ServiceProvider.GetRequiredService<ICollectUseCase>().Execute(
+            [CollectStateEnum.StudioSummaryLogs, CollectStateEnum.WaveLink3SummaryLogs, CollectStateEnum.WaveCastSummaryLogs,
+                CollectStateEnum.Studio, CollectStateEnum.WaveLink3, CollectStateEnum.WaveCast], false).WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.Equal(CollectUseCaseResponseStatusEnum.Success, summariesFirst.Status);
     }
 
     private sealed class SynchronousProgress(Action<ProgressReport<CollectStateEnum>> report) : IProgress<ProgressReport<CollectStateEnum>>

@@ -8,10 +8,7 @@ public record FileAttributesModel()
 {
     public required int FileOwnerAccountId { get; init; }
     public required int FileExtensionHidden { get; init; }
-    /// <summary>
-    /// Stored as int, so a size above int.MaxValue bytes cannot be held without overflow.
-    /// </summary>
-    public required int FileSize { get; init; }
+    public required long FileSize { get; init; }
     public required int FileGroupOwnerAccountId { get; init; }
     public required DateTime FileCreationDate { get; init; }
     public required string FileOwnerAccountName { get; init; } = string.Empty;
